@@ -1,0 +1,54 @@
+using System;
+using System.Text;
+using System.IO;
+using System.Net;
+using Telnera.Com.Log;
+
+namespace Telnera.Com.Net
+{
+    public class HttpUtil
+    {
+        public HttpUtil()
+        { 
+        
+        }
+        public static string GetHttp(string surl)
+        {
+            try
+            {
+                WebClient webClient = new WebClient();
+                // Decoding uses Encoding.Default, the machine's ANSI code page, not the charset
+                // the server declares, so non-ASCII pages can come back garbled.
+                using (StreamReader sr = new StreamReader( webClient.OpenRead(surl),System.Text.Encoding.Default))
+                {
+                    string Str = sr.ReadToEnd();
+                    return Str;
+                }
+            }
+            catch (Exception ex)
+            {
+                Log.Log.Info("HttpUtil:" + ex.ToString());
+                // Any failure yields an empty string, so callers cannot tell an error from an
+                // empty page.
+                return "";
+            } 
+        }
+
+        public static bool GetHttp(string surl, string fileName)
+        {
+            try
+            {
+                WebClient webClient = new WebClient();
+                // On failure the exception is logged and false is returned instead of being
+                // thrown.
+                webClient.DownloadFile(surl, fileName); 
+            }
+            catch (Exception ex)
+            {
+                Log.Log.Info("HttpUtil:" + ex.ToString());
+                return false;
+            }
+            return true;
+        }
+    }
+}

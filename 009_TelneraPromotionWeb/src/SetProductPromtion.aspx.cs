@@ -1,0 +1,58 @@
+using System;
+using System.Web;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+using Telnera.Promotion.DataManager;
+using Telnera.Promotion.Entity;
+using Telnera.Com.Entity;
+
+namespace Telnera.Promotion.Web
+{
+	/// <summary>
+	/// SetProductPromtion 的摘要说明。
+	/// </summary>
+	public class SetProductPromtion : System.Web.UI.Page
+	{
+
+
+		private void Page_Load(object sender, System.EventArgs e)
+		{
+			if(!SessionManager.IsLogin(this))
+			{
+				return ;
+			}
+
+			int productID = Convert.ToInt32(Request.QueryString["productID"]);			
+			int status = 1;
+			if(Request.QueryString["status"] != null)
+			{
+				status = Convert.ToInt32(Request.QueryString["status"]);
+			}
+			
+			ProductManager.SetProductPromotion(productID,status);
+			
+			
+			Response.Write("<script>window.history.go(-1);</script>");
+		}
+
+		#region Web 窗体设计器生成的代码
+		override protected void OnInit(EventArgs e)
+		{
+			//
+			// CODEGEN: 该调用是 ASP.NET Web 窗体设计器所必需的。
+			//
+			InitializeComponent();
+			base.OnInit(e);
+		}
+		
+		/// <summary>
+		/// 设计器支持所需的方法 - 不要使用代码编辑器修改
+		/// 此方法的内容。
+		/// </summary>
+		private void InitializeComponent()
+		{    
+			this.Load += new System.EventHandler(this.Page_Load);
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,60 @@
+using System;
+using System.Web;
+using System.Web.SessionState;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+using Telnera.Promotion.DataManager;
+using Telnera.Com.DataAccess;
+
+namespace Telnera.Promotion.Web
+{
+	/// <summary>
+	/// updatebbssecondclasssequence 的摘要说明。
+	/// </summary>
+	public class updatebbssecondclasssequence : System.Web.UI.Page
+	{
+		protected System.Web.UI.WebControls.Label Label1;
+		protected System.Web.UI.WebControls.Label Label2;
+	
+		private void Page_Load(object sender, System.EventArgs e)
+		{
+			
+			Label1.Text = Request.Form["checkID"];
+			string checkID = Request.Form["checkID"].Trim();
+			
+			string[] checkIDS=	checkID.Split(',');
+			string sequence="";			
+			foreach(string id in checkIDS)
+			{
+				if (sequence=="")			
+					sequence = Request.Form["sequence" + id].Trim();
+				else
+					sequence = sequence + "," + Request.Form["sequence" + id].Trim();
+			}
+			Label2.Text = sequence;
+			BBSSecondClassManager.UpdateSequence(checkID,sequence);			
+			Response.Write("<script>window.history.go(-1);</script>");
+		}
+
+		#region Web 窗体设计器生成的代码
+		override protected void OnInit(EventArgs e)
+		{
+			//
+			// CODEGEN: 该调用是 ASP.NET Web 窗体设计器所必需的。
+			//
+			InitializeComponent();
+			base.OnInit(e);
+		}
+		
+		/// <summary>
+		/// 设计器支持所需的方法 - 不要使用代码编辑器修改
+		/// 此方法的内容。
+		/// </summary>
+		private void InitializeComponent()
+		{    
+			this.Load += new System.EventHandler(this.Page_Load);
+		}
+		#endregion
+	}
+}
