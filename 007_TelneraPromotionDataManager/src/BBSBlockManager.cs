@@ -1,6 +1,6 @@
 using System;
 using System.Data;
-using Telnera.Com.Ado;
+using Telnera.Com.DataAccess;
 
 namespace Telnera.Promotion.DataManager
 {

@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using Telnera.Promotion.Entity;
-using Telnera.Com.Ado;
+using Telnera.Com.DataAccess;
 
 namespace Telnera.Promotion.DataManager
 {

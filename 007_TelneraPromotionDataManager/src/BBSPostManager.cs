@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
-using Telnera.Com.Ado;
+using Telnera.Com.DataAccess;
 
 namespace Telnera.Promotion.DataManager
 {

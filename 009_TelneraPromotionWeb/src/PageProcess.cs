@@ -1,5 +1,4 @@
 using System;
-using Telnera.Promotion.DataManager.Promotion;
 namespace Telnera.Promotion.Web
 {
 	/// <summary>

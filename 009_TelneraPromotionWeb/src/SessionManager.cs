@@ -1,5 +1,6 @@
 using System;
 using Telnera.Promotion.Entity;
+using Telnera.Promotion.DataManager;
 using System.Web.UI;
 
 namespace Telnera.Promotion.Web

@@ -5,7 +5,6 @@ namespace Telnera.Promotion.Web
 	using System.Web.UI.WebControls;
 	using System.Web.UI.HtmlControls;
 	using Telnera.Promotion.DataManager;
-	using Telnera.Promotion.DomainResolver;
 	using Telnera.Promotion.Entity;
 
 	/// <summary>

@@ -5,7 +5,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Telnera.Promotion.DataManager;
-using Telnera.Promotion.DomainResolver;
 using Telnera.Promotion.Entity;
 
 namespace Telnera.Promotion.Web

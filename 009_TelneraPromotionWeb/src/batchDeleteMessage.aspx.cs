@@ -22,11 +22,11 @@ namespace Telnera.Promotion.Web
 			else
 			{
 				string direction = Request["direction"];
-				MessageDirection messageDirection = MessageDirection.FROM;
+				MessageDirection messageDirection = MessageDirection.From;
 				string returnURL = "/sendbox.aspx";
 				if(direction.ToLower()=="to")
 				{
-					messageDirection = MessageDirection.TO;
+					messageDirection = MessageDirection.To;
 					returnURL = "/receivebox.aspx";
 				}
 				string[] ids = deleteIDS.Split((','));

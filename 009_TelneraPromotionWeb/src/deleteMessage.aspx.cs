@@ -15,11 +15,11 @@ namespace Telnera.Promotion.Web
 			// 在此处放置用户代码以初始化页面
 			int messageID = Convert.ToInt32(Request["messageID"]);
 			string direction = Request["direction"];
-			MessageDirection messageDirection = MessageDirection.FROM;
+			MessageDirection messageDirection = MessageDirection.From;
 			string returnURL = "/sendbox.aspx";
 			if(direction.ToLower()=="to")
 			{
-				messageDirection = MessageDirection.TO;
+				messageDirection = MessageDirection.To;
 				returnURL = "/receivebox.aspx";
 			}
 			MessageManager.DeteleMessageByID(messageDirection,messageID);

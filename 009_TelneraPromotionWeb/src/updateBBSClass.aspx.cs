@@ -7,7 +7,6 @@ using System.Web.UI.HtmlControls;
 using Telnera.Promotion.Entity;
 using Telnera.Promotion.DataManager;
 using Telnera.Com.Entity;
-using Telnera.Promotion.DomainResolver;
 
 
 namespace Telnera.Promotion.Web

@@ -7,7 +7,6 @@ namespace Telnera.Promotion.Web
 	using Telnera.Promotion.Entity;
 	using Telnera.Promotion.DataManager;
 	using Telnera.Com.Entity;
-	using Telnera.Promotion.DomainResolver;
 
 	/// <summary>
 	/// updateBrandClass 的摘要说明。

@@ -6,7 +6,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Telnera.Promotion.DataManager;
 using Telnera.Promotion.Entity;
-using Telnera.Promotion.DomainResolver;
 
 namespace Telnera.Promotion.Web
 {
