@@ -45,7 +45,6 @@ static class Program
         sql = Regex.Replace(sql, @"\bgetdate\s*\(\s*\)", "now()", I);
         sql = Regex.Replace(sql, @"\bdatediff\s*\(\s*(?:d|dd|day)\s*,\s*([^,()]+(?:\(\))?)\s*,\s*([^,()]+(?:\(\))?)\s*\)", "datediff($2,$1)", I);
         sql = Regex.Replace(sql, @"'%'\s*\+\s*(@\w+)\s*\+\s*'%'", "concat('%',$1,'%')", I);
-        sql = Regex.Replace(sql, @"\b(?:select\s+@@identity|select\s+scope_identity\s*\(\s*\))", "select last_insert_id()", I);
         for (Match m; (m = Regex.Match(sql, @"\bselect\s+(?:distinct\s+)?(top\s+(\d+)\s+)", I)).Success;)
         {
             // select [distinct] top N ... → select [distinct] ... limit N, at the end of its statement or sub-query
@@ -98,7 +97,7 @@ class Session
                 }
                 catch (Exception e)
                 {
-                    if (e is MySqlException) Program.Procs.Clear(); // a procedure may have changed: read its parameters again
+                    Program.Procs.Clear(); // a procedure may have changed: read its parameters again
                     w.Error(e is MySqlException me ? me.Number : 50000, e.Message).Done(0xFD, 0x02, 0, 0);
                 }
                 Send(0x04, w.ToArray());
@@ -230,6 +229,8 @@ class Session
         {
             // CALL proc(...) with the caller's parameters matched by name; OUT/INOUT ones through user variables
             var list = Program.Procs.GetOrAdd(proc.ToLowerInvariant(), ProcParams);
+            var extra = ps.FirstOrDefault(p => !list.Any(x => p.Name.TrimStart('@').Equals(x.Name, StringComparison.OrdinalIgnoreCase)));
+            if (list.Count > 0 && extra != null) throw new ArgumentException(extra.Name + " is not a parameter for procedure " + proc + ".");
             var cmd = new MySqlCommand("", db);
             var sql = new StringBuilder();
             var args = new List<string>();
