@@ -14,8 +14,8 @@ namespace Telnera.Promotion.DataManager {
 	/// fresh.
 	/// </summary>
 	public class BBSTopicManager {
-		static Hashtable m_ht;
-		static Hashtable m_relateTopicHash;
+		static Hashtable m_ht = new Hashtable();
+		static Hashtable m_relateTopicHash = new Hashtable();
 
 		static DateTime m_GetHotTopicTime;
 		static DataRowCollection m_GetHotTopicDRC;
@@ -28,7 +28,7 @@ namespace Telnera.Promotion.DataManager {
 		static DataRowCollection m_GetLatestHotTopicDRC;
 		static TimeSpan m_GetLatestHotTopicTS;
 
-		static Hashtable m_GetRelateImageTopicHash;
+		static Hashtable m_GetRelateImageTopicHash = new Hashtable();
 		static TimeSpan m_GetRelateImageTopicTS;
 
 		public BBSTopicManager() {	}

@@ -224,7 +224,7 @@ namespace Telnera.Promotion.Entity
                 else
                 {
                     int ChildLevel = 1;
-                    foreach (ProductClass child in Children)
+                    foreach (BBSClass child in Children)
                     {
                         if (child.ChildLevel < ChildLevel) ChildLevel = 0;
                     }

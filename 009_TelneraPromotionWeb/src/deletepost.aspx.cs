@@ -34,7 +34,7 @@ namespace Telnera.Promotion.Web
 				//静态话的BBS,删除静态页面
 				for(int i=1;i<=currentpage;i++)
 				{
-					string key="/topic/"+topicID.ToString()+"p"+currentpage.ToString();
+					string key="/topic/"+topicID.ToString()+"p"+i.ToString();
 					string url="/topic"+(topicID%10).ToString()+"/"+topicID.ToString()+"p"+i.ToString()+".html";
 					StaticManager.AddStaticOnlyOnce(key,url);
 				}

@@ -35,7 +35,7 @@ namespace Telnera.Promotion.Web
 			topic.ID = topicID;			
 			topic.Title = title;
 			
-			topic.ChildType = Convert.ToInt32(childType);
+			topic.ClassID = topic.ChildType = Convert.ToInt32(childType);
 			topic.CreateType = Convert.ToInt32(createType);
 			
 			topic.Keyword = keyword;
