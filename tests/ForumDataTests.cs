@@ -91,6 +91,8 @@ namespace Telnera.Tests
             Assert.Empty(BBSTopicManager.GetTopicByClassID(cls, 3, 2, ref pages, ref count));
             Assert.Empty(BBSTopicManager.GetTopicByClassID(-cls, 1, 2, ref pages, ref count));
             Assert.Equal(new[] { 0, 0 }, new[] { pages, count });
+            Db.Exec("update bbstopic set replyNum=51 where id=" + first);
+            Assert.Equal(first, Convert.ToInt32(BBSTopicManager.GetClassicTopic(1, 1, ref pages, ref count)[0]["id"]));
 
             int tag = Convert.ToInt32(Db.Scalar("select id from bbskeyword where keyword='" + title + "'"));
             Assert.Equal(3, BBSTopicManager.GetTopicByTagID(tag, 1, 5, ref pages).Count);
