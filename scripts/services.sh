@@ -1,6 +1,8 @@
 #!/usr/bin/env bash
 # services.sh start|stop: MariaDB in a folder of its own, loaded with the project's schema
 # (007_TelneraPromotionDataManager/sql/*.sql), and the SQL Server stand-in (stubs/SqlServer) in front of it.
+# Also the mail server that sendPassword.aspx names: an /etc/hosts line points smtp.shop.example at this
+# machine, where Debian's aiosmtpd keeps each mail it receives in the Maildir .run/mail.
 # Settings (environment): RUN_DIR, DB_PORT, TDS_PORT.
 set -e
 ROOT=$(cd "$(dirname "$0")/.." && pwd)
@@ -31,8 +33,15 @@ start)
     echo $! > "$RUN_DIR/sqlserver.pid"
     for i in $(seq 60); do (exec 3<>/dev/tcp/127.0.0.1/$TDS_PORT) 2>/dev/null && break; sleep 0.5; done
   fi
+  grep -q ' smtp.shop.example$' /etc/hosts || echo "127.0.0.1 smtp.shop.example" >> /etc/hosts
+  if ! (exec 3<>/dev/tcp/127.0.0.1/25) 2>/dev/null; then
+    nohup /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:25 -c aiosmtpd.handlers.Mailbox "$RUN_DIR/mail" >"$RUN_DIR/smtp.log" 2>&1 &
+    echo $! > "$RUN_DIR/smtp.pid"
+    for i in $(seq 20); do (exec 3<>/dev/tcp/127.0.0.1/25) 2>/dev/null && break; sleep 0.5; done
+  fi
   ;;
 stop)
+  [ -f "$RUN_DIR/smtp.pid" ] && kill "$(cat "$RUN_DIR/smtp.pid")" 2>/dev/null || true
   [ -f "$RUN_DIR/sqlserver.pid" ] && kill "$(cat "$RUN_DIR/sqlserver.pid")" 2>/dev/null || true
   mariadb-admin -S "$SOCK" -uroot shutdown 2>/dev/null || true
   ;;
