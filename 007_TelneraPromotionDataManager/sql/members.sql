@@ -143,7 +143,6 @@ begin
 end //
 create procedure sp_NewStaticObject(source varchar(500), destination varchar(500))
 begin
-  delete from staticobject where staticobject.source = source;
   insert into staticobject(source, destination) values(source, destination);
 end //
 DELIMITER ;
