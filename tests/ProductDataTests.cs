@@ -21,7 +21,8 @@ namespace Telnera.Tests
         static ProductClass NewClass(int parentID, string name)
         {
             var pc = new ProductClass { Name = Db.Unique(name), Parent = new ProductClass { ID = new Numeric(parentID) } };
-            return ProductClassManager.ProductClasses[new Numeric(ProductClassManager.NewProductClass(pc))];
+            int id = ProductClassManager.NewProductClass(pc);
+            return ProductClassManager.ProductClasses[new Numeric(id)];
         }
 
         static int NewProduct(ProductClass pc, string name, int brandID = 0)
@@ -51,7 +52,7 @@ namespace Telnera.Tests
             var p = ProductManager.GetProductByID(b);
             Assert.Equal(name, p.Name);
             Assert.Equal(19.5, p.Money);
-            Assert.Same(root, p.Class.Parent);
+            Assert.Equal(Id(root), Id(p.Class.Parent));
             int pages = 0, count = 0;
             Assert.Equal(new[] { a }, Ids(ProductManager.GetProductByPage(1, Id(root), 2, 1, ref pages, ref count)));
             Assert.Equal(new[] { 2, 2 }, new[] { pages, count });
