@@ -66,6 +66,9 @@ namespace Telnera.Tests
             p.Money = 7.6;
             ProductManager.UpdateProduct(p, Writer);
             Assert.Equal(8.0, Convert.ToDouble(ProductManager.GetProductDRByID(b)["money"]));
+            p.Money = 0;
+            ProductManager.UpdateProduct(p, Writer);
+            Assert.Equal(8.0, Convert.ToDouble(ProductManager.GetProductDRByID(b)["money"]));
             DataRow path = ProductClassMemory.GetClassDRByClassID(Id(kid));
             Assert.Equal(new object[] { Id(root), Id(kid), DBNull.Value }, new[] { path["class1"], path["class2"], path["class3"] });
             ProductManager.DeleteProductByID(a);

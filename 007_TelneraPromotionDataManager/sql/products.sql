@@ -205,11 +205,12 @@ begin
   select v_id as id;
 end //
 
+-- updateproduct.aspx sends no price or brand (0): the stored ones stay.
 create procedure sp_UpdateProduct(productID int, productName varchar(200), factory varchar(200), price int, classID int, brandID int,
   description text, userID int, userName varchar(50))
 begin
-  update product p set p.name = productName, p.factory = ifnull(factory, ''), p.money = price, p.classID = classID,
-    p.brandID = brandID, p.description = description, p.updateUserID = userID, p.updateUserName = userName where p.id = productID;
+  update product p set p.name = productName, p.factory = ifnull(factory, ''), p.money = if(price > 0, price, p.money), p.classID = classID,
+    p.brandID = if(brandID > 0, brandID, p.brandID), p.description = description, p.updateUserID = userID, p.updateUserName = userName where p.id = productID;
   call sp_ProductClassPath(productID);
 end //
 
