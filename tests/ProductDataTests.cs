@@ -240,6 +240,8 @@ namespace Telnera.Tests
             Assert.NotEmpty(CommentTagManager.GetTopCommentTag());
             int pages = 0, rows = 0, all = 0;
             Assert.Equal(new[] { c1, c2 }, Ids(ProductCommentManager.GetCommentByTagID(tagID, 1, 10, ref pages)));
+            Assert.Equal(new[] { c1 }, Ids(ProductCommentManager.GetLatestProductComment(1, 1, ref pages, ref rows)));
+            Assert.True(rows >= 2 && pages == rows);
 
             int re = ProductCommentManager.NewProductCommentReply(new ProductComment { Parent = new ProductComment { ID = c2 }, Comment = "re", Writer = Writer }, "acc");
             ProductCommentManager.UpdateReply(new ProductComment { ID = re, Comment = "re2" }, "acc2");
