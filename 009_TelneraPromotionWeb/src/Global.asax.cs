@@ -35,6 +35,8 @@ namespace Telnera.Promotion.Web
 			//初始化Topic
 			BBSTopicManager.InitTopicHash();
 			ProductManager.Init();
+			StaticManager.Start();
+			TopicListStatic.Start();
 			
 			Application["online"]=100;
 		}

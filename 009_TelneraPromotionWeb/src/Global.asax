@@ -1,0 +1,1 @@
+<%@ Application Inherits="Telnera.Promotion.Web.Global" %>
