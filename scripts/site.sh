@@ -12,7 +12,8 @@ mkdir -p "$RUN_DIR/nginx"
 case "$1" in
 start)
   # Domain (the address the static-page managers fetch from) is this site's own address.
-  sed -i "s#key=\"Domain\" value=\"[^\"]*\"#key=\"Domain\" value=\"$URL\"#" "$SITE/Web.config"
+  grep -q "value=\"$URL\"" "$SITE/Web.config" ||
+    sed -i "s#key=\"Domain\" value=\"[^\"]*\"#key=\"Domain\" value=\"$URL\"#" "$SITE/Web.config"
   if ! (exec 3<>/dev/tcp/127.0.0.1/$FCGI_PORT) 2>/dev/null; then
     MONO_IOMAP=all nohup fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:$FCGI_PORT \
       >"$RUN_DIR/fastcgi.log" 2>&1 &
@@ -56,8 +57,18 @@ EOF
   [ "$code" = 200 ] || { echo "site did not answer at $URL (last status $code); see $RUN_DIR/fastcgi.log" >&2; exit 1; }
   ;;
 stop)
-  [ -f "$RUN_DIR/nginx/nginx.pid" ] && kill "$(cat "$RUN_DIR/nginx/nginx.pid")" 2>/dev/null || true
-  [ -f "$RUN_DIR/fastcgi.pid" ] && kill "$(cat "$RUN_DIR/fastcgi.pid")" 2>/dev/null || true
+  # Touching Web.config unloads the application, so Application_End runs (the static-page list is
+  # saved in topicStatic/staticlist.txt) before the server is stopped.
+  if [ -f "$RUN_DIR/fastcgi.pid" ]; then
+    touch "$RUN_DIR/stop.mark" "$SITE/Web.config"
+    for i in $(seq 20); do [ "$SITE/topicStatic/staticlist.txt" -nt "$RUN_DIR/stop.mark" ] && break; sleep 0.5; done
+  fi
+  for f in "$RUN_DIR/nginx/nginx.pid" "$RUN_DIR/fastcgi.pid"; do
+    [ -f "$f" ] || continue
+    pid=$(cat "$f"); kill "$pid" 2>/dev/null || true
+    for i in $(seq 50); do kill -0 "$pid" 2>/dev/null || break; sleep 0.2; done
+    kill -9 "$pid" 2>/dev/null || true
+  done
   rm -f "$RUN_DIR/fastcgi.pid" "$RUN_DIR/nginx/nginx.pid"
   ;;
 esac
