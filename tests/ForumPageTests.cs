@@ -1,0 +1,192 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Telnera.Tests
+{
+    /// <summary>Forum, event and upload pages (J21-J26) through the running site.</summary>
+    public class ForumPageTests
+    {
+        static int Int(string sql) { return Convert.ToInt32(Db.Scalar(sql)); }
+
+        /// <summary>A fresh ordinary member, registered and so logged in.</summary>
+        static Site Member()
+        {
+            string n = Db.Unique("fu");
+            Site s = new Site();
+            s.Post("/reg3.aspx", "name", n, "password", "p", "email", n + "@site.example", "userType", "0");
+            return s;
+        }
+
+        static int NewClass(Site admin, int parentID, string name)
+        {
+            admin.Post("/saveBBSClass.aspx", "parentID", parentID.ToString(), "className", name, "sequence", "1", "memo", "m");
+            return Int("select ID from bbssecondclass where ClassName='" + name + "'");
+        }
+
+        static int NewTopic(string title)
+        {
+            Db.Exec("insert into bbstopic(title,userName,content,replyNum) values('" + title + "','someone','c',2)");
+            int t = Int("select id from bbstopic where title='" + title + "'");
+            Db.Exec("insert into bbspost(topicID,content) values(" + t + ",'p1'),(" + t + ",'p2')");
+            return t;
+        }
+
+        [Fact]
+        public void J21_ClassesAreSavedUpdatedCombinedAndResequenced()
+        {
+            Site admin = new Site().AsAdmin();
+            string u = Db.Unique("fc");
+            Assert.Equal("/login.aspx", new Uri(new Uri(Site.Url), Member().Post("/saveBBSClass.aspx", "parentID", "0", "className", u + "x").Location).AbsolutePath);
+            Assert.Equal(0, Int("select count(*) from bbssecondclass where ClassName='" + u + "x'"));
+            int root = NewClass(admin, 0, u + "r"), child = NewClass(admin, root, u + "c"), grand = NewClass(admin, child, u + "g"), other = NewClass(admin, 0, u + "o");
+            Assert.Equal(3, Int("select classLevel from bbssecondclass where ID=" + grand));
+            admin.Post("/updateBBSClass.aspx", "id", other.ToString(), "className", u + "o2", "sequence", "5", "memo", "m2");
+            Assert.Equal(5, Int("select Sequence from bbssecondclass where ClassName='" + u + "o2' and Memo='m2'"));
+
+            Assert.Contains("不能自己合并到自己", admin.Post("/BBSClassCombine.aspx", "combineFrom", root.ToString(), "combineTo", root.ToString(), "combineType", "changeparent").Body);
+            Assert.Contains("子孙分类", admin.Post("/BBSClassCombine.aspx", "combineFrom", root.ToString(), "combineTo", grand.ToString(), "combineType", "merge").Body);
+            Assert.Equal(0, Int("select count(*) from bbssecondclass where ParentID is not null and ID=" + root));
+            Assert.Contains("合并成功", admin.Post("/BBSClassCombine.aspx", "combineFrom", root.ToString(), "combineTo", other.ToString(), "combineType", "changeparent").Body);
+            Assert.Equal(4, Int("select classLevel from bbssecondclass where ParentID=" + child));
+
+            int topic = NewTopic(u + "t");
+            Db.Exec("update bbstopic set classID=" + child + " where id=" + topic);
+            Db.Exec("insert into topickeyword(topicID,keywordID,classID) values(" + topic + ",1,0),(" + (topic + 1000000) + ",1,0)");
+            admin.Post("/BBSClassCombine.aspx", "combineFrom", child.ToString(), "combineTo", other.ToString(), "combineType", "merge");
+            Assert.Equal(other, Int("select classID from bbstopic where id=" + topic));
+            Assert.Equal(other, Int("select ParentID from bbssecondclass where ID=" + grand));
+            Assert.Equal(0, Int("select count(*) from bbssecondclass where ID=" + child));
+
+            admin.Post("/updatebbssecondclasssequence.aspx", "checkID", root + "," + grand, "sequence" + root, "7", "sequence" + grand, "3");
+            Assert.Equal(10, Int("select sum(Sequence) from bbssecondclass where ID in (" + root + "," + grand + ")"));
+            admin.Get("/refreshtopicclass.aspx");
+            Assert.Equal(other, Int("select classID from topickeyword where topicID=" + topic));
+            Assert.Equal(0, Int("select count(*) from topickeyword where topicID=" + (topic + 1000000)));
+        }
+
+        [Fact]
+        public void J22_BlocksAreResequencedAndCombined()
+        {
+            string u = Db.Unique("fb");
+            Db.Exec("insert into bbsblock(name) values('" + u + "a'),('" + u + "b')");
+            int a = Int("select id from bbsblock where name='" + u + "a'"), b = Int("select id from bbsblock where name='" + u + "b'");
+            Db.Exec("insert into bbssecondclass(ClassName,classType) values('" + u + "'," + a + ")");
+            Assert.Equal(302, Member().Post("/admin/action/blockcombine.aspx", "combineFrom", a.ToString(), "combineTo", b.ToString()).Status);
+            Site admin = new Site().AsAdmin();
+            admin.Post("/admin/action/updateblocksequence.aspx", "id", b.ToString(), "sequence", "9");
+            Assert.Equal(9, Int("select sequence from bbsblock where id=" + b));
+            admin.Post("/admin/action/blockcombine.aspx", "combineFrom", a.ToString(), "combineTo", b.ToString());
+            Assert.Equal(b, Int("select classType from bbssecondclass where ClassName='" + u + "'"));
+            Assert.Equal(0, Int("select count(*) from bbsblock where id=" + a));
+        }
+
+        [Fact]
+        public void J23_TopicsAreUpdatedPinnedGivenImagesAndDeleted()
+        {
+            string u = Db.Unique("ft");
+            Site admin = new Site().AsAdmin(), member = Member();
+            int t = NewTopic(u), c = NewClass(admin, 0, u + "c");
+            string[] update = { "topicID", t.ToString(), "title", u + "2", "childType", c.ToString(), "createType", "1", "keyword", "kw", "HTMLFormat", "body" };
+            new Site().Post("/updateTopic.aspx", update);
+            Assert.Equal(0, Int("select count(*) from bbstopic where title='" + u + "2'"));
+            Assert.Equal("/topic/" + c + "/" + t, admin.Post("/updateTopic.aspx", update).Location);
+            Assert.Equal(1, Int("select count(*) from bbstopic where id=" + t + " and title='" + u + "2' and classID=" + c + " and createType=1 and keyword='kw'"));
+
+            admin.Get("/SetTopicTop.aspx?topicID=" + t);
+            Assert.Equal(1, Int("select istop from bbstopic where id=" + t));
+            member.Get("/saveTopicImage.aspx?topicID=" + t + "&imagePath=/x.jpg");
+            admin.Get("/saveTopicImage.aspx?topicID=" + t + "&imagePath=/upimages/bbs/a.jpg");
+            Assert.Equal("/upimages/bbs/a.jpg", Db.Scalar("select imagePath from bbstopic where id=" + t));
+            admin.Get("/deleteTopicImage.aspx?topicID=" + t);
+            Assert.Equal("", Db.Scalar("select imagePath from bbstopic where id=" + t));
+
+            Assert.Equal(200, member.Get("/deletetopic.aspx?topicID=" + t).Status);
+            Assert.Equal(1, Int("select count(*) from bbstopic where id=" + t));
+            Assert.Equal("/club.aspx", admin.Get("/deletetopic.aspx?topicID=" + t).Location);
+            Assert.Equal(0, Int("select count(*) from bbstopic where id=" + t) + Int("select count(*) from bbspost where topicID=" + t));
+        }
+
+        [Fact]
+        public void J24_PostsAndPostUsersAreDeleted()
+        {
+            string u = Db.Unique("fp");
+            int t = NewTopic(u), p = Int("select min(id) from bbspost where topicID=" + t);
+            Site admin = new Site().AsAdmin(), member = Member();
+            string del = "/deletepost.aspx?topicID=" + t + "&postID=" + p + "&currentpage=2";
+            member.Get(del);
+            Assert.Equal(2, Int("select count(*) from bbspost where topicID=" + t));
+            admin.Get(del);
+            Assert.Equal(0, Int("select count(*) from bbspost where id=" + p));
+            Assert.Equal(1, Int("select replyNum from bbstopic where id=" + t));
+            Assert.Equal(2, Int("select count(*) from staticobject where source in ('/topic/" + t + "p1','/topic/" + t + "p2')"));
+
+            Db.Exec("insert into postuser(userName,isUse) values('" + u + "',1)");
+            Assert.Equal(302, member.Get("/deletepostuser.aspx?userName=" + u).Status);
+            Assert.Equal(1, Int("select count(*) from postuser where userName='" + u + "'"));
+            admin.Get("/deletepostuser.aspx?userName=" + u);
+            Assert.Equal(0, Int("select count(*) from postuser where userName='" + u + "'"));
+        }
+
+        [Fact]
+        public void J25_UploadsAreSavedTheBbsOneMarked()
+        {
+            MemoryStream ms = new MemoryStream();
+            using (Bitmap b = new Bitmap(200, 150))
+            {
+                using (Graphics g = Graphics.FromImage(b))
+                    g.Clear(Color.Black);
+                b.Save(ms, ImageFormat.Png);
+            }
+            byte[] png = ms.ToArray();
+            string[] click = { "Image1.x", "3", "Image1.y", "4" };
+
+            string bbs = Regex.Match(new Site().Upload("/bbsuploadimg.aspx", true, "File1", "a.png", png, click).Body, "/upimages/bbs/\\d+\\.png").Value;
+            int marked = 0;
+            using (Bitmap b = new Bitmap(Site.Dir + bbs))
+            {
+                for (int x = 0; x < 200; x++)
+                    for (int y = 0; y < 150; y++)
+                        if (b.GetPixel(x, y).ToArgb() != Color.Black.ToArgb())
+                        {
+                            Assert.True(x > 50 && y > 100); // the Domain mark, bottom right
+                            marked++;
+                        }
+            }
+            Assert.True(marked > 50);
+            string act = Regex.Match(new Site().Upload("/actionuploadimg.aspx", true, "File1", "a.png", png, click).Body, "\\[img\\](/upimages/\\d+\\.png)").Groups[1].Value;
+            Assert.Equal(png, File.ReadAllBytes(Site.Dir + act));
+            File.Delete(Site.Dir + bbs);
+            File.Delete(Site.Dir + act);
+
+            foreach (string page in new[] { "/bbsuploadimg.aspx", "/actionuploadimg.aspx" })
+            {
+                Assert.Contains("文件名不能为空", new Site().Upload(page, true, "File1", "", new byte[0], click).Body);
+                Assert.Contains("不是有效的图片文件", new Site().Upload(page, true, "File1", "a.txt", png, click).Body);
+            }
+        }
+
+        [Fact]
+        public void J26_EventsAreCreatedAndDeletedBySuperUserOnly()
+        {
+            string u = Db.Unique("fe");
+            Site admin = new Site().AsAdmin(), member = Member();
+            string to = admin.Post("/newaction.aspx", "title", u, "companyName", u + "co", "form_forumid", "3", "province", "11", "city", "12",
+                "message", "m", "start_time", "2024-03-01", "end_time", "2024-03-31").Location;
+            int a = Int("select id from content where title='" + u + "' and companyName='" + u + "co' and End_Time='2024-03-31'");
+            Assert.Equal("Detail_3_" + a + ".htm", to.Substring(to.LastIndexOf('/') + 1));
+            Db.Exec("insert into actionpost(actionID,content,userID) values(" + a + ",'p',1)");
+            int p = Int("select id from actionpost where actionID=" + a);
+            member.Get("/deleteactionpost.aspx?actionID=" + a + "&postID=" + p);
+            member.Get("/deleteaction.aspx?actionID=" + a);
+            Assert.Equal(2, Int("select count(*) from actionpost where id=" + p) + Int("select count(*) from content where id=" + a));
+            admin.Get("/deleteactionpost.aspx?actionID=" + a + "&postID=" + p);
+            Assert.Equal(0, Int("select count(*) from actionpost where id=" + p));
+            admin.Get("/deleteaction.aspx?actionID=" + a);
+            Assert.Equal(0, Int("select count(*) from content where id=" + a));
+        }
+    }
+}
