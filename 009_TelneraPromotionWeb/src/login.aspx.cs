@@ -29,6 +29,7 @@ namespace Telnera.Promotion.Web
 				return;
 			}
 			SessionManager.AddUser(this,loginUser);
+			Session["admin"]=loginUser.IsSuperUser;
 			//判定一下跳转目的地
 			string destination="";
 			if(Session["destination"]!=null)

@@ -16,6 +16,7 @@ namespace Telnera.Promotion.Web
 		private void Page_Load(object sender, System.EventArgs e)
 		{
 			SessionManager.RemoveUser(this);
+			Session.Remove("admin");
 			Session["logout"]="/";
 			Response.Write("<script>window.history.go(-1);</script>");
 		}

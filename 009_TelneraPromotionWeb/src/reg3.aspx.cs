@@ -35,6 +35,7 @@ namespace Telnera.Promotion.Web
 			user.UserName=Form_UserName;
 			user.Password=StringProcess.MD5(Form_Pass);
 			user.Email=Form_Email;
+			user.UserType=Convert.ToInt32(Form_UserType);
 			//保存到数据库
 			int userID=UserManager.NewUser(user);
 			if(userID <= 0)

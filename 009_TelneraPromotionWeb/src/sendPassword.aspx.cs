@@ -36,7 +36,7 @@ namespace Telnera.Promotion.Web
 
 			System.Web.Mail.SmtpMail.Send(result);
 
-			Response.Redirect("/sendPassword.aspx?email=" + email);
+			Response.Redirect("/loginForm.aspx");
 
 		}
 
