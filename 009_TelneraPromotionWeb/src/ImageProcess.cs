@@ -83,7 +83,7 @@ namespace Telnera.Promotion.Web {
             WebClient wc = new WebClient();
             wc.DownloadFile(imageUri, LocationAllPage);
             //判断图片是否超过指定大小，如果超过则压缩。
-            Image itemImage = Image.FromFile(LocationAllPage);
+            Image itemImage = Image.FromFile(LocationAllPage.Replace('\\', '/'));
 
             Graphics g = Graphics.FromImage(itemImage);
             if (itemImage.Width >= 1024 || itemImage.Height > 768) {
@@ -98,7 +98,7 @@ namespace Telnera.Promotion.Web {
 
             string localtionAll = itemLocationPage + "\\" + logDate;
 
-            itemImage.Save(localtionAll);
+            itemImage.Save(localtionAll.Replace('\\', '/'));
 
             string ImageSaveFullPath = itemPageBasePath + "/" + logDate;
 
@@ -112,7 +112,7 @@ namespace Telnera.Promotion.Web {
         /// <param name="width">图片宽度</param>
         /// <param name="height">图片高度</param>
         public static void CompressImage(string source, string destination, int width, int height) {
-            Image img = Image.FromFile(source);
+            Image img = Image.FromFile(source.Replace('\\', '/'));
             int dwidth = 0;
             int dheight = 0;
             if ((double)img.Width / width > (double)img.Height / height) {
@@ -149,7 +149,7 @@ namespace Telnera.Promotion.Web {
                 case "png": format = ImageFormat.Png; break;
                 case "bmp": format = ImageFormat.Bmp; break;
             }
-            myBitmap.Save(destination, format);
+            myBitmap.Save(destination.Replace('\\', '/'), format);
             myBitmap.Dispose();
             img.Dispose();
             myGraphic.Dispose();
@@ -157,7 +157,7 @@ namespace Telnera.Promotion.Web {
         private static void CheckUploadDirectory(string directory) {
             string root = Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory + "\\upimages").TrimEnd('\\');
             string full = Path.GetFullPath(directory).TrimEnd('\\');
-            if (!string.Equals(full, root, StringComparison.OrdinalIgnoreCase) && !full.StartsWith(root + "\\", StringComparison.OrdinalIgnoreCase))
+            if (!string.Equals(full, root, StringComparison.OrdinalIgnoreCase) && !full.StartsWith(root + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
                 throw new Exception("无效的保存目录");
         }
     }
