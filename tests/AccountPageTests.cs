@@ -24,7 +24,7 @@ namespace Telnera.Tests
 
         static string Col(string col, string name)
         {
-            return Convert.ToString(Db.Scalar("select " + col + " from users where userName='" + name + "'"));
+            return Convert.ToString(Db.Scalar("select " + col + " from users where userName=@p0", name));
         }
 
         static bool LoggedIn(Site s)
@@ -82,7 +82,7 @@ namespace Telnera.Tests
             Register(out n);
             Site s = new Site();
             Assert.Contains("您不是该系统的用户", s.PostBack("/partner/login.aspx", "userName", n, "userPass", "pw", "Button1", "x").Body);
-            Db.Exec("insert into postuser(userName,isUse) values('" + n + "',1)");
+            Db.Exec("insert into postuser(userName,isUse) values(@p0,1)", n);
             Assert.Equal("/partner/main.aspx", s.PostBack("/partner/login.aspx", "userName", n, "userPass", "pw", "Button1", "x").Location);
             Assert.True(LoggedIn(s));
         }
@@ -126,7 +126,7 @@ namespace Telnera.Tests
             Register(out f);
             Site s = Register(out n);
             string me = Col("id", n), id = Col("id", f), add = "/addFriend.aspx?userID=" + id + "&userName=" + f + "&type=";
-            Func<string> rows = () => Convert.ToString(Db.Scalar("select group_concat(type order by type) from friend where userID=" + me + " and friendID=" + id));
+            Func<string> rows = () => Convert.ToString(Db.Scalar("select group_concat(type order by type) from friend where userID=@p0 and friendID=@p1", me, id));
             Assert.Contains("已经加到您的好友列表中", s.Get(add + "1").Body);
             Assert.Contains("已经在您的好友列表中", s.Get(add + "1").Body);
             Assert.Contains("已经被放到黑名单中", s.Get(add + "0").Body);
@@ -143,12 +143,12 @@ namespace Telnera.Tests
             string n, to;
             Register(out to);
             Site s = Register(out n);
-            Func<string> ids = () => Convert.ToString(Db.Scalar("select group_concat(id order by id) from message where fromUserName='" + n + "'"));
-            Func<string, string> flags = id => Convert.ToString(Db.Scalar("select concat(toDelete,fromDelete) from message where id=" + id));
+            Func<string> ids = () => Convert.ToString(Db.Scalar("select group_concat(id order by id) from message where fromUserName=@p0", n));
+            Func<string, string> flags = id => Convert.ToString(Db.Scalar("select concat(toDelete,fromDelete) from message where id=@p0", id));
             Assert.Equal("/sendBox.aspx", s.Post("/saveMsg.aspx", "msgto", to + " ", "title", "t1", "content", "c1").Location);
             s.Post("/saveMsg.aspx", "msgto", to, "title", "t2", "content", "c2");
             string[] m = ids().Split(',');
-            Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from message where id=" + m[0] + " and toUserName='" + to + "' and title='t1' and content='c1'")));
+            Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from message where id=@p0 and toUserName=@p1 and title='t1' and content='c1'", m[0], to)));
             Assert.Contains("/receivebox.aspx", s.Get("/deleteMessage.aspx?messageID=" + m[0] + "&direction=to").Body);
             Assert.Equal("01", flags(m[0]));
             Assert.Contains("请选择要删除的消息", s.Get("/batchDeleteMessage.aspx?direction=from&deleteIDS=").Body);
@@ -166,7 +166,7 @@ namespace Telnera.Tests
             Assert.Contains("请先登陆", a.Body);
             Site s = Register(out n);
             Assert.Contains("添加成功", s.PostBack("/addspreadRecord.aspx", "TextBox1", urls, "Button1", "x").Body);
-            Assert.Equal("http://a.example/1 http://b.example/2", Convert.ToString(Db.Scalar("select group_concat(url order by id separator ' ') from spread_record where userName='" + n + "'")));
+            Assert.Equal("http://a.example/1 http://b.example/2", Convert.ToString(Db.Scalar("select group_concat(url order by id separator ' ') from spread_record where userName=@p0", n)));
         }
     }
 }

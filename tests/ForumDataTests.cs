@@ -58,21 +58,21 @@ namespace Telnera.Tests
             Assert.True(BBSTopicManager.haveExistTitle(title));
             DataRow row = BBSTopicManager.GetTopicByID(id);
             Assert.Equal(title, row["title"]);
-            Assert.Equal(2, Convert.ToInt32(Db.Scalar("select count(*) from topickeyword where topicID=" + id)));
+            Assert.Equal(2, Convert.ToInt32(Db.Scalar("select count(*) from topickeyword where topicID=@p0", id)));
 
             BBSTopic t = new BBSTopic();
             t.ID = id; t.Title = title + "x"; t.ClassID = cls; t.Content = "new"; t.Keyword = title + "c";
             BBSTopicManager.UpdateTopic(t);
             row = BBSTopicManager.GetTopicByID(id);
             Assert.Equal("new", row["content"]);
-            Assert.Equal(title + "c", Db.Scalar("select b.keyword from topickeyword k join bbskeyword b on b.id=k.keywordID where k.topicID=" + id));
+            Assert.Equal(title + "c", Db.Scalar("select b.keyword from topickeyword k join bbskeyword b on b.id=k.keywordID where k.topicID=@p0", id));
             BBSTopicManager.UpdateTopicTime(id, "2001-02-03 04:05:06");
             Assert.Equal(2001, Convert.ToDateTime(BBSTopicManager.GetTopicByID(id)["inserttime"]).Year);
 
             NewPost(id, "p");
             BBSTopicManager.DeleteTopic(id);
             Assert.Null(BBSTopicManager.GetTopicByID(id));
-            Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from bbspost where topicID=" + id)));
+            Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from bbspost where topicID=@p0", id)));
         }
 
         [Fact]
@@ -91,10 +91,10 @@ namespace Telnera.Tests
             Assert.Empty(BBSTopicManager.GetTopicByClassID(cls, 3, 2, ref pages, ref count));
             Assert.Empty(BBSTopicManager.GetTopicByClassID(-cls, 1, 2, ref pages, ref count));
             Assert.Equal(new[] { 0, 0 }, new[] { pages, count });
-            Db.Exec("update bbstopic set replyNum=51 where id=" + first);
+            Db.Exec("update bbstopic set replyNum=51 where id=@p0", first);
             Assert.Equal(first, Convert.ToInt32(BBSTopicManager.GetClassicTopic(1, 1, ref pages, ref count)[0]["id"]));
 
-            int tag = Convert.ToInt32(Db.Scalar("select id from bbskeyword where keyword='" + title + "'"));
+            int tag = Convert.ToInt32(Db.Scalar("select id from bbskeyword where keyword=@p0", title));
             Assert.Equal(3, BBSTopicManager.GetTopicByTagID(tag, 1, 5, ref pages).Count);
             Assert.Equal(1, pages);
             DataRowCollection tags = TopicTagManager.GetTopicTag(title, 1, 5, ref pages, ref count);
@@ -189,7 +189,7 @@ namespace Telnera.Tests
             int c = NewClass(0, n + "c", 1);
             BBSThirdClassManager.NewClass(c, n + "third");
             BBSSecondClassManager.Combine(c, a);
-            Assert.Equal(a, Convert.ToInt32(Db.Scalar("select parentID from bbsthirdclass where className='" + n + "third'")));
+            Assert.Equal(a, Convert.ToInt32(Db.Scalar("select parentID from bbsthirdclass where className=@p0", n + "third")));
             Assert.True(BBSSecondClassManager.DeleteClass(BBSSecondClassManager.NewBBSClass(new BBSClass { Parent = ra, Name = n })));
         }
 
@@ -197,11 +197,11 @@ namespace Telnera.Tests
         public void TagLinksTidiedAfterTopicMoves()
         {
             int topic = NewTopic(Db.Unique("tidy"), 1, Db.Unique("t"));
-            Db.Exec("update bbstopic set classID=2 where id=" + topic);
-            Db.Exec("insert into topickeyword(topicID,keywordID) values(" + (topic + 100000) + ",1)");
+            Db.Exec("update bbstopic set classID=2 where id=@p0", topic);
+            Db.Exec("insert into topickeyword(topicID,keywordID) values(@p0,1)", topic + 100000);
             BBSSecondClassManager.ClearTopicClass();
-            Assert.Equal(2, Convert.ToInt32(Db.Scalar("select classID from topickeyword where topicID=" + topic)));
-            Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from topickeyword where topicID=" + (topic + 100000))));
+            Assert.Equal(2, Convert.ToInt32(Db.Scalar("select classID from topickeyword where topicID=@p0", topic)));
+            Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from topickeyword where topicID=@p0", topic + 100000)));
         }
 
         [Fact]
@@ -214,15 +214,15 @@ namespace Telnera.Tests
 
             BBSBlockManager.NewClass(1, n + "a");
             BBSBlockManager.NewClass(2, n + "b");
-            int from = Convert.ToInt32(Db.Scalar("select id from bbsblock where name='" + n + "a'"));
-            int to = Convert.ToInt32(Db.Scalar("select id from bbsblock where name='" + n + "b'"));
+            int from = Convert.ToInt32(Db.Scalar("select id from bbsblock where name=@p0", n + "a"));
+            int to = Convert.ToInt32(Db.Scalar("select id from bbsblock where name=@p0", n + "b"));
             BBSSecondClassManager.NewClass(from, n);
             Assert.False(BBSBlockManager.DeleteClass(from));
             BBSBlockManager.Combine(from, to);
-            Assert.Equal(to, Convert.ToInt32(Db.Scalar("select classType from bbssecondclass where className='" + n + "'")));
+            Assert.Equal(to, Convert.ToInt32(Db.Scalar("select classType from bbssecondclass where className=@p0", n)));
             Assert.False(Has(BBSBlockManager.Blocks, from));
 
-            Db.Exec("insert into postuser(userName,userType,isUse) values('" + n + "',1,1)");
+            Db.Exec("insert into postuser(userName,userType,isUse) values(@p0,1,1)", n);
             PostUserManager.Refresh();
             Assert.True(PostUserManager.IsUnRandomPostUser(n));
             PostUserManager.Delete(n);

@@ -29,9 +29,9 @@ namespace Telnera.Tests
 
         static int NewTopic(string title)
         {
-            Db.Exec("insert into bbstopic(title,userName,content,replyNum) values('" + title + "','someone','c',2)");
+            Db.Exec("insert into bbstopic(title,userName,content,replyNum) values(@p0,'someone','c',2)", title);
             int t = Int("select id from bbstopic where title='" + title + "'");
-            Db.Exec("insert into bbspost(topicID,content) values(" + t + ",'p1'),(" + t + ",'p2')");
+            Db.Exec("insert into bbspost(topicID,content) values(@p0,'p1'),(@p1,'p2')", t, t);
             return t;
         }
 
@@ -54,8 +54,8 @@ namespace Telnera.Tests
             Assert.Equal(4, Int("select classLevel from bbssecondclass where ParentID=" + child));
 
             int topic = NewTopic(u + "t");
-            Db.Exec("update bbstopic set classID=" + child + " where id=" + topic);
-            Db.Exec("insert into topickeyword(topicID,keywordID,classID) values(" + topic + ",1,0),(" + (topic + 1000000) + ",1,0)");
+            Db.Exec("update bbstopic set classID=@p0 where id=@p1", child, topic);
+            Db.Exec("insert into topickeyword(topicID,keywordID,classID) values(@p0,1,0),(@p1,1,0)", topic, topic + 1000000);
             admin.Post("/BBSClassCombine.aspx", "combineFrom", child.ToString(), "combineTo", other.ToString(), "combineType", "merge");
             Assert.Equal(other, Int("select classID from bbstopic where id=" + topic));
             Assert.Equal(other, Int("select ParentID from bbssecondclass where ID=" + grand));
@@ -72,9 +72,9 @@ namespace Telnera.Tests
         public void J22_BlocksAreResequencedAndCombined()
         {
             string u = Db.Unique("fb");
-            Db.Exec("insert into bbsblock(name) values('" + u + "a'),('" + u + "b')");
+            Db.Exec("insert into bbsblock(name) values(@p0),(@p1)", u + "a", u + "b");
             int a = Int("select id from bbsblock where name='" + u + "a'"), b = Int("select id from bbsblock where name='" + u + "b'");
-            Db.Exec("insert into bbssecondclass(ClassName,classType) values('" + u + "'," + a + ")");
+            Db.Exec("insert into bbssecondclass(ClassName,classType) values(@p0,@p1)", u, a);
             Assert.Equal(302, Member().Post("/admin/action/blockcombine.aspx", "combineFrom", a.ToString(), "combineTo", b.ToString()).Status);
             Site admin = new Site().AsAdmin();
             admin.Post("/admin/action/updateblocksequence.aspx", "id", b.ToString(), "sequence", "9");
@@ -100,9 +100,9 @@ namespace Telnera.Tests
             Assert.Equal(1, Int("select istop from bbstopic where id=" + t));
             member.Get("/saveTopicImage.aspx?topicID=" + t + "&imagePath=/x.jpg");
             admin.Get("/saveTopicImage.aspx?topicID=" + t + "&imagePath=/upimages/bbs/a.jpg");
-            Assert.Equal("/upimages/bbs/a.jpg", Db.Scalar("select imagePath from bbstopic where id=" + t));
+            Assert.Equal("/upimages/bbs/a.jpg", Db.Scalar("select imagePath from bbstopic where id=@p0", t));
             admin.Get("/deleteTopicImage.aspx?topicID=" + t);
-            Assert.Equal("", Db.Scalar("select imagePath from bbstopic where id=" + t));
+            Assert.Equal("", Db.Scalar("select imagePath from bbstopic where id=@p0", t));
 
             Assert.Equal(200, member.Get("/deletetopic.aspx?topicID=" + t).Status);
             Assert.Equal(1, Int("select count(*) from bbstopic where id=" + t));
@@ -124,7 +124,7 @@ namespace Telnera.Tests
             Assert.Equal(1, Int("select replyNum from bbstopic where id=" + t));
             Assert.Equal(2, Int("select count(*) from staticobject where source in ('/topic/" + t + "p1','/topic/" + t + "p2')"));
 
-            Db.Exec("insert into postuser(userName,isUse) values('" + u + "',1)");
+            Db.Exec("insert into postuser(userName,isUse) values(@p0,1)", u);
             Assert.Equal(302, member.Get("/deletepostuser.aspx?userName=" + u).Status);
             Assert.Equal(1, Int("select count(*) from postuser where userName='" + u + "'"));
             admin.Get("/deletepostuser.aspx?userName=" + u);
@@ -178,7 +178,7 @@ namespace Telnera.Tests
                 "message", "m", "start_time", "2024-03-01", "end_time", "2024-03-31").Location;
             int a = Int("select id from content where title='" + u + "' and companyName='" + u + "co' and End_Time='2024-03-31'");
             Assert.Equal("Detail_3_" + a + ".htm", to.Substring(to.LastIndexOf('/') + 1));
-            Db.Exec("insert into actionpost(actionID,content,userID) values(" + a + ",'p',1)");
+            Db.Exec("insert into actionpost(actionID,content,userID) values(@p0,'p',1)", a);
             int p = Int("select id from actionpost where actionID=" + a);
             member.Get("/deleteactionpost.aspx?actionID=" + a + "&postID=" + p);
             member.Get("/deleteaction.aspx?actionID=" + a);

@@ -39,7 +39,7 @@ namespace Telnera.Tests
             // sendPassword.aspx: the mailed password logs in as login.aspx hashes it, and then replaces the old one
             UserManager.SetPassword2(u.Email, "newpw");
             Assert.NotNull(UserManager.Login(u.UserName, StringProcess.MD5("newpw")));
-            Assert.Equal("0", Db.Scalar("select password2 from users where id=" + u.UserID));
+            Assert.Equal("0", Db.Scalar("select password2 from users where id=@p0", u.UserID));
             Assert.Null(Relogin(u));
             Assert.NotNull(UserManager.Login(u.UserName, StringProcess.MD5("newpw")));
         }
@@ -60,7 +60,7 @@ namespace Telnera.Tests
             Assert.Null(UserManager.GetUserByName(u.UserName + "x"));
             Assert.True(Convert.ToInt32(UserManager.GetTop100Users()[0]["id"]) >= u.UserID);
             Assert.Null(UserManager.PosterLogin(u.UserName, u.Password));
-            Db.Exec("insert into postuser(userName,isUse) values('" + u.UserName + "',1)");
+            Db.Exec("insert into postuser(userName,isUse) values(@p0,1)", u.UserName);
             Assert.Equal(u.UserID, UserManager.PosterLogin(u.UserName, u.Password).UserID);
         }
 
@@ -167,8 +167,8 @@ namespace Telnera.Tests
         {
             int p = 100000000 + 2 * Id(), c = p + 1;
             long ip = 3000000000L + Id() * 10L;
-            Db.Exec("insert into district(id,parentID,name,zipcode,sequence) values(" + p + ",0,'Prov',100000,1),(" + c + "," + p + ",'City',100100,1)");
-            Db.Exec("insert into ipaddress(startIP,endIP,provinceID,cityID) values(" + ip + "," + (ip + 9) + "," + p + "," + c + ")");
+            Db.Exec("insert into district(id,parentID,name,zipcode,sequence) values(@p0,0,'Prov',100000,1),(@p1,@p2,'City',100100,1)", p, c, p);
+            Db.Exec("insert into ipaddress(startIP,endIP,provinceID,cityID) values(@p0,@p1,@p2,@p3)", ip, ip + 9, p, c);
             Assert.Single(GetDistrict.Get().Select("id=" + c + " and parentID=" + p));
             District d = GetDistrict.GetDistrictByHash(p, c);
             Assert.Equal("ProvCity", d.ToString()); Assert.Equal(100100, d.Zipcode);
@@ -188,7 +188,7 @@ namespace Telnera.Tests
         {
             string src = Db.Unique("/topic.aspx?id=");
             StaticObjectManager.NewStaticObject(src, "t.htm");
-            Assert.Equal("t.htm", Db.Scalar("select destination from staticobject where source='" + src + "'"));
+            Assert.Equal("t.htm", Db.Scalar("select destination from staticobject where source=@p0", src));
         }
     }
 }

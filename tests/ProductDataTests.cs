@@ -39,7 +39,7 @@ namespace Telnera.Tests
         static int NewBrand(int brandClassID, string name)
         {
             Assert.True(BrandManager.NewBrand(new Brand { ClassID = brandClassID, Name = name, Memo = "" }));
-            return Convert.ToInt32(Db.Scalar("select max(id) from brandName"));
+            return Convert.ToInt32(Db.Scalar("select id from brandName where name=@p0", name));
         }
 
         [Fact]
@@ -136,7 +136,7 @@ namespace Telnera.Tests
         {
             string name = Db.Unique("bbs");
             BBSClassManager.NewClass(name);
-            int id = Convert.ToInt32(Db.Scalar("select max(id) from bbsClass"));
+            int id = Convert.ToInt32(Db.Scalar("select id from bbsClass where className=@p0", name));
             Assert.Equal(name, BBSClassManager.GetClassNameByID(id));
             BBSClassManager.UpdateClassName(id, name + "2");
             Assert.Equal(name + "2", BBSClassManager.GetClassNameByID(id));

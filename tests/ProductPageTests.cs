@@ -20,7 +20,7 @@ namespace Telnera.Tests
 
         static int Class(string name, int parent)
         {
-            object id = Db.Scalar("select min(id) from bbsClass where className='" + name + "'");
+            object id = Db.Scalar("select min(id) from bbsClass where className=@p0", name);
             return id is DBNull || id == null ? ProductClassManager.NewProductClass(new ProductClass { Name = name,
                 Parent = new ProductClass { ID = new Numeric(parent) } }) : Convert.ToInt32(id);
         }
@@ -55,9 +55,9 @@ namespace Telnera.Tests
                 "price", "12.5", "productClass", Root + "," + Kid, "brandID", brandID.ToString(), "description", "d\"q"));
         }
 
-        static object Col(string table, string col, object id) { return Db.Scalar("select " + col + " from " + table + " where id=" + id); }
+        static object Col(string table, string col, object id) { return Db.Scalar("select " + col + " from " + table + " where id=@p0", id); }
 
-        static int Count(string sql) { return Convert.ToInt32(Db.Scalar("select count(*) from " + sql)); }
+        static int Count(string sql, params object[] values) { return Convert.ToInt32(Db.Scalar("select count(*) from " + sql, values)); }
 
         [Fact]
         public void J12_AddProductMovesTheImageAndItsCopiesIntoTheProductFolder()
@@ -86,9 +86,9 @@ namespace Telnera.Tests
             Site.Answer a = s.Post("/updateproduct.aspx", "productID", pid.ToString(), "productName", "renamed", "factory", "F2", "url", "",
                 "productClass", Root.ToString(), "description", "d2");
             Assert.Equal("/product.aspx?pid=" + pid, a.Location);
-            Assert.Equal("renamed|F2|d2|" + Root + "|admin", Db.Scalar("select concat_ws('|',name,factory,description,classID,updateUserName) from product where id=" + pid));
+            Assert.Equal("renamed|F2|d2|" + Root + "|admin", Db.Scalar("select concat_ws('|',name,factory,description,classID,updateUserName) from product where id=@p0", pid));
             s.Get("/deleteProduct.aspx?productID=" + pid);
-            Assert.Equal(0, Count("product where id=" + pid));
+            Assert.Equal(0, Count("product where id=@p0", pid));
         }
 
         [Fact]
@@ -101,7 +101,7 @@ namespace Telnera.Tests
             s.Get("/SetProductPromtion.aspx?productID=" + pid);
             Assert.Equal(1, Convert.ToInt32(Col("product", "isPromotion", pid)));
             Assert.Equal("/product.aspx?pid=" + pid, s.Post("/SaveProductInfo.aspx", "productID", pid.ToString(), "title", "t", "url", "http://i").Location);
-            Assert.Equal("t|http://i|admin", Db.Scalar("select concat_ws('|',title,url,userName) from productInfo where productID=" + pid));
+            Assert.Equal("t|http://i|admin", Db.Scalar("select concat_ws('|',title,url,userName) from productInfo where productID=@p0", pid));
         }
 
         [Fact]
@@ -121,14 +121,14 @@ namespace Telnera.Tests
             s.Post("/saveProductImage.aspx", "reply", "yes", "parentID", image.ToString(), "txt_comment", "r");
             Assert.Equal(1, Convert.ToInt32(Col("productImage", "replyCount", image)));
             Assert.Equal(500, s.Upload("/saveProductImage.aspx", false, "UpFile", "i.txt", png, "pid", pid.ToString()).Status);
-            Assert.Equal(2, Count("productImage where productID=" + pid));
+            Assert.Equal(2, Count("productImage where productID=@p0", pid));
 
             body = s.Upload("/action/commentUploadImage.aspx", false, "UpFile", "c.png", png, "productID", pid.ToString()).Body;
             string small = Regex.Match(body, @"/small_([^']+)'").Groups[1].Value;
             AssertCopies(Folder(pid), small);
 
             Assert.Equal("/product/" + pid + "/1", s.Get("/deleteProductImage.aspx?imageID=" + image + "&productID=" + pid).Location);
-            Assert.Equal(0, Count("productImage where productID=" + pid));
+            Assert.Equal(0, Count("productImage where productID=@p0", pid));
         }
 
         [Fact]
@@ -140,11 +140,11 @@ namespace Telnera.Tests
             Site.Answer a = admin.Post("/saveProductComment.aspx", "productID", p, "score", "4", "money", "9", "buyTime", "2024", "title", "t", "comment", "c", "tag", "good");
             string cid = a.Location.Substring(a.Location.IndexOf('=') + 1);
             admin.Post("/saveProductComment.aspx", "productID", p, "commentID", cid, "score", "2", "comment", "c2", "postTime", "2024-01-02");
-            Assert.Equal("2|c2|good|2024-01-02", Db.Scalar("select concat_ws('|',score,comment,keyword,date(insertTime)) from productComment where id=" + cid));
+            Assert.Equal("2|c2|good|2024-01-02", Db.Scalar("select concat_ws('|',score,comment,keyword,date(insertTime)) from productComment where id=@p0", cid));
             a = admin.Post("/saveProductComment.aspx", "commentReply", "yes", "commentID", cid, "reply", "r", "accountName", "x");
-            string rid = Convert.ToString(Db.Scalar("select max(id) from productComment where parentID=" + cid));
+            string rid = Convert.ToString(Db.Scalar("select max(id) from productComment where parentID=@p0", cid));
             admin.Post("/saveProductComment.aspx", "commentReply", "yes", "commentID", cid, "replyID", rid, "reply", "r2", "accountName", "y");
-            Assert.Equal("r2|y|1", Db.Scalar("select concat_ws('|',r.comment,r.accountName,c.replyCount) from productComment r join productComment c on c.id=r.parentID where r.id=" + rid));
+            Assert.Equal("r2|y|1", Db.Scalar("select concat_ws('|',r.comment,r.accountName,c.replyCount) from productComment r join productComment c on c.id=r.parentID where r.id=@p0", rid));
 
             new Site().Post("/reg3.aspx", "name", user, "password", "pw", "email", user + "@site.example", "userType", "0");
             Assert.Contains("alert", new Site().Post("/saveProductComment.aspx", "userName", user, "userPass", "bad", "productID", p, "comment", "z").Body);
@@ -154,7 +154,7 @@ namespace Telnera.Tests
             Assert.Equal(user, Col("productComment", "userName", own));
             Assert.Contains("不是有效用户", other.Get("/Delete/deleteComment.aspx?userName=admin&commentID=" + cid).Body);
             other.Get("/Delete/deleteComment.aspx?userName=" + user + "&commentID=" + own);
-            Assert.Equal("1", Convert.ToString(Db.Scalar("select count(*) from productComment where productID=" + p + " and parentID=0")));
+            Assert.Equal("1", Convert.ToString(Db.Scalar("select count(*) from productComment where productID=@p0 and parentID=0", p)));
         }
 
         [Fact]
@@ -164,31 +164,31 @@ namespace Telnera.Tests
             string c = Db.Unique("bc"), b = Db.Unique("br");
             Assert.Contains("添加成功", s.Post("/addBrandClass.aspx", "brandclassname", c + "," + c + "b").Body);
             Assert.Contains("已存在", s.Post("/addBrandClass.aspx", "brandclassname", c).Body);
-            string c1 = Convert.ToString(Db.Scalar("select id from brandClass where name='" + c + "'")),
-                c2 = Convert.ToString(Db.Scalar("select id from brandClass where name='" + c + "b'"));
+            string c1 = Convert.ToString(Db.Scalar("select id from brandClass where name=@p0", c)),
+                c2 = Convert.ToString(Db.Scalar("select id from brandClass where name=@p0", c + "b"));
             s.Post("/addChildBrandClass.aspx", "brandclassID", c1, "brandclassname", c + "k");
-            string kid = Convert.ToString(Db.Scalar("select id from brandClass where parentID=" + c1));
+            string kid = Convert.ToString(Db.Scalar("select id from brandClass where parentID=@p0", c1));
             Assert.Contains("修改成功", s.Post("/updateBrandClass.aspx", "brandClassID", c2, "brandclassname", c + "r").Body);
             Assert.Contains("已存在", s.Post("/updateBrandClass.aspx", "brandClassID", c2, "brandclassname", c).Body);
 
             Assert.Contains("添加成功", s.Post("/addBrand.aspx", "parentID", c1, "className", b + "," + b + "2", "sequence", "1", "memo", "m").Body);
             Assert.Contains("已经存在同名", s.Post("/addBrand.aspx", "parentID", c1, "className", b, "sequence", "1", "memo", "m").Body);
-            string b1 = Convert.ToString(Db.Scalar("select id from brandName where name='" + b + "'")),
-                b2 = Convert.ToString(Db.Scalar("select id from brandName where name='" + b + "2'"));
+            string b1 = Convert.ToString(Db.Scalar("select id from brandName where name=@p0", b)),
+                b2 = Convert.ToString(Db.Scalar("select id from brandName where name=@p0", b + "2"));
             Assert.Contains("复制成功", s.Post("/copyBrand.aspx", "combineFrom", b1, "combineTo", c2).Body);
             Assert.Contains("没有子分类", s.Post("/copyToChild.aspx", "classID", c2, "brandID", b2).Body);
             Assert.Contains("复制成功", s.Post("/copyToChild.aspx", "classID", c1, "brandID", b2).Body);
-            Assert.Equal(1, Count("brandandclassRelation where classID=" + kid + " and brandID=" + b2));
+            Assert.Equal(1, Count("brandandclassRelation where classID=@p0 and brandID=@p1", kid, b2));
             Assert.Contains("存在品牌或者子分类", s.Post("/deleteBrandClass.aspx", "brandClassID", kid).Body);
             Assert.Contains("删除成功", s.Post("/deleteBrand.aspx", "classID", kid, "brandID", b2).Body);
             Assert.Contains("删除成功", s.Post("/deleteBrandClass.aspx", "brandClassID", kid).Body);
-            Assert.Equal(0, Count("brandClass where id=" + kid));
+            Assert.Equal(0, Count("brandClass where id=@p0", kid));
             Assert.Contains("存在品牌或者子分类", s.Post("/deleteBrandClass.aspx", "brandClassID", c2).Body);
 
             int pid = AddProduct(s, Db.Unique("pp"), int.Parse(b2), "", new byte[0]);
             Assert.Contains("合并成功", s.Post("/combineBrand.aspx", "combineFrom", b2, "combineTo", b1).Body);
             Assert.Equal(b1, Convert.ToString(Col("product", "brandID", pid)));
-            Assert.Equal(0, Count("brandName where id=" + b2));
+            Assert.Equal(0, Count("brandName where id=@p0", b2));
         }
 
         [Fact]
@@ -197,17 +197,17 @@ namespace Telnera.Tests
             Site s = new Site().AsAdmin();
             string b = Db.Unique("br");
             s.Post("/addBrandClass.aspx", "brandclassname", b);
-            string c = Convert.ToString(Db.Scalar("select id from brandClass where name='" + b + "'"));
+            string c = Convert.ToString(Db.Scalar("select id from brandClass where name=@p0", b));
             s.Post("/addBrand.aspx", "parentID", c, "className", b, "sequence", "1", "memo", "m");
-            string bid = Convert.ToString(Db.Scalar("select id from brandName where name='" + b + "'"));
+            string bid = Convert.ToString(Db.Scalar("select id from brandName where name=@p0", b));
             Assert.Contains("添加成功", s.Post("/addProductBrand.aspx", "parentID", Root.ToString(), "brandIDS", bid).Body);
             Assert.Contains("复制成功", s.Post("/productBrandCopyToChild.aspx", "classID", Root.ToString()).Body);
-            Assert.Equal(b, Db.Scalar("select name from brand where classID=" + Kid + " and brandID=" + bid));
+            Assert.Equal(b, Db.Scalar("select name from brand where classID=@p0 and brandID=@p1", Kid, bid));
             int pid = AddProduct(s, Db.Unique("pp"), int.Parse(bid), "", new byte[0]);
             Assert.Contains("存在商品", s.Post("/deleteProductBand.aspx", "classID", Kid.ToString(), "brandID", bid).Body);
             s.Get("/deleteProduct.aspx?productID=" + pid);
             Assert.Contains("删除成功", s.Post("/deleteProductBand.aspx", "classID", Kid.ToString(), "brandID", bid).Body);
-            Assert.Equal(0, Count("brand where classID=" + Kid + " and brandID=" + bid));
+            Assert.Equal(0, Count("brand where classID=@p0 and brandID=@p1", Kid, bid));
         }
     }
 }

@@ -28,9 +28,17 @@ namespace Telnera.Tests
         public void J1_SiteStopsAndStartsAgainOnTheDatabase()
         {
             new Site().Get("/Head.aspx");
+            string logFile = Site.Dir + "/../../.run/site.log";
+            long logged = new FileInfo(logFile).Length;
             DateTime t = DateTime.UtcNow.AddSeconds(-1);
             Recycle();
             Assert.True(File.GetLastWriteTimeUtc(List) >= t);     // StaticManager.Stop got through to Save
+            // Log, initialised from Logging.Config at start, wrote the managers' stop through log4net
+            using (FileStream log = new FileStream(logFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            {
+                log.Seek(logged, SeekOrigin.Begin);
+                Assert.Contains("INFO  停止了staticManager线程", new StreamReader(log).ReadToEnd());
+            }
             Assert.Equal(200, new Site().Get("/Head.aspx").Status); // Application_Start ran again (topic hash, product2)
         }
 
