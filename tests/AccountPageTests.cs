@@ -43,7 +43,7 @@ namespace Telnera.Tests
             Assert.Equal(Col("md5('pw')", n), Col("userPass", n));
             Assert.True(LoggedIn(s));
             string[][] bad = {
-                new[] { Db.Unique("e"), "", "邮件地址不能为空" }, new[] { Db.Unique("e"), n + "@mail.example", "邮件地址已经存在" },
+                new[] { Db.Unique("e"), "", "邮件地址不能为空" }, new[] { Db.Unique("e"), "a b@x", "邮件格式不正确" }, new[] { Db.Unique("e"), n + "@mail.example", "邮件地址已经存在" },
                 new[] { n, Db.Unique("e") + "@mail.example", "用户名已经存在" }, new[] { "a-b", Db.Unique("e") + "@mail.example", "特殊字符" } };
             foreach (string[] b in bad)
             {
@@ -102,7 +102,7 @@ namespace Telnera.Tests
             Site s = new Site();
             s.Post("/login.aspx", "userName", n, "userpass", p);
             Assert.True(LoggedIn(s));
-            Assert.Equal(Col("md5('" + p + "')", n), Col("userPass", n));
+            Assert.Equal(Db.Scalar("select md5(@p0)", p), Col("userPass", n));
         }
 
         [Fact]

@@ -7,7 +7,6 @@ using Telnera.Com.Entity;
 using Telnera.Promotion.Entity;
 using Telnera.Promotion.Web;
 using Xunit;
-using SP = Telnera.Promotion.Common.StringProcess;
 
 namespace Telnera.Tests
 {
@@ -74,8 +73,6 @@ namespace Telnera.Tests
             Assert.Equal("&lt;a&gt;&nbsp;&acute;b&acute;&nbsp;&quot;c&quot;\r<br />d",
                 HtmlProcess.GetHtml("<a> 'b'\t\"c\"\r\nd"));
             Assert.Equal("", HtmlProcess.GetHtml(null));
-            // updateTopic's encoder is the same rule
-            Assert.Equal("&lt;b&gt;&nbsp;x", SP.HtmlEncode("<b> x"));
         }
 
         [Fact]
@@ -349,32 +346,6 @@ namespace Telnera.Tests
                 c.GetLinkString(3));
             Assert.Equal("5,12,20", c.GetIDString());
             Assert.Equal("A&nbsp;>&nbsp;B&nbsp;>&nbsp;C", c.ToString());
-        }
-
-        [Fact]
-        public void PasswordMD5()
-        {
-            Assert.Equal("900150983cd24fb0d6963f7d28e17f72", SP.MD5("abc"));
-            Assert.Equal("d41d8cd98f00b204e9800998ecf8427e", SP.MD5(null));
-        }
-
-        [Theory]
-        [InlineData("a.b+c@x-y.com.cn", true)]
-        [InlineData("a@x", false)]
-        [InlineData("a b@x.com", false)]
-        [InlineData(null, false)]
-        public void ValidEmail(string s, bool want)
-        {
-            Assert.Equal(want, SP.IsValidEmail(s));
-        }
-
-        [Theory]
-        [InlineData("ab_12", false)]
-        [InlineData("张三", false)]
-        [InlineData("a b", true)]
-        public void SpecialChar(string s, bool want)
-        {
-            Assert.Equal(want, SP.HaveSpecialChar(s));
         }
     }
 }
