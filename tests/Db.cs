@@ -4,6 +4,9 @@ using System.Data.SqlClient;
 using Telnera.Com.Spring;
 using Telnera.Promotion.DataManager;
 
+// The tests share one database and one site: they run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Telnera.Tests
 {
     /// <summary>

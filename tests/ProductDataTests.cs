@@ -152,7 +152,7 @@ namespace Telnera.Tests
             string n = Db.Unique("bc");
             Assert.True(BrandClassManager.NewBrandClass(n));
             Assert.False(BrandClassManager.NewBrandClass(n));
-            int bc = Ids(BrandClassManager.GetBrandClasses()).Max();
+            int bc = Convert.ToInt32(Db.Scalar("select id from brandClass where name=@p0", n));
             Assert.True(BrandClassManager.NewChildBrandClass(bc, n + "c"));
             Assert.False(BrandClassManager.NewChildBrandClass(bc, n + "c"));
             int child = Ids(BrandClassManager.GetBrandClassesByParent(bc)).Single();
@@ -188,8 +188,9 @@ namespace Telnera.Tests
         [Fact]
         public void ClassBrandsFollowProductsAndCopies()
         {
-            Assert.True(BrandClassManager.NewBrandClass(Db.Unique("cb")));
-            int b = NewBrand(Ids(BrandClassManager.GetBrandClasses()).Max(), Db.Unique("cbrand"));
+            string cb = Db.Unique("cb");
+            Assert.True(BrandClassManager.NewBrandClass(cb));
+            int b = NewBrand(Convert.ToInt32(Db.Scalar("select id from brandClass where name=@p0", cb)), Db.Unique("cbrand"));
             var root = NewClass(0, "br");
             var kid = NewClass(Id(root), "bk");
             Assert.Null(kid.Parent.Brands[b]);
