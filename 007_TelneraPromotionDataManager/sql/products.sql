@@ -50,6 +50,7 @@ drop function if exists fn_ClassAt;
 drop procedure if exists sp_ProductClassRestruct;
 drop procedure if exists sp_ProductClassPath;
 drop procedure if exists sp_ProductCommentStat;
+drop procedure if exists sp_KeywordProductCount;
 drop procedure if exists sp_LinkCommentKeyword;
 drop procedure if exists sp_PageComments;
 drop procedure if exists sp_RefreshProduct2;
@@ -149,6 +150,10 @@ create procedure sp_ProductCommentStat(productID int)
   set p.CommentCount = s.n, p.latestCommentID = s.latest, p.average = s.av, p.minMoney = s.mi, p.maxMoney = s.ma
   where p.id = productID //
 
+-- Recounts each tag's products.
+create procedure sp_KeywordProductCount()
+  update keyword kw set kw.productCount = (select count(distinct ck.productID) from commentKeyword ck where ck.keywordID = kw.id) //
+
 -- Links a comment to a tag (keyword of its product's class, made when new) for each word of its keyword
 -- (space or comma separated), then recounts the tags' products.
 create procedure sp_LinkCommentKeyword(commentID int)
@@ -171,7 +176,7 @@ begin
     insert into commentKeyword(commentID, productID, keywordID) select commentID, pid, k
       where not exists (select 1 from commentKeyword ck where ck.commentID = commentID and ck.keywordID = k);
   end while;
-  update keyword kw set kw.productCount = (select count(distinct ck.productID) from commentKeyword ck where ck.keywordID = kw.id);
+  call sp_KeywordProductCount();
 end //
 
 -- Page currentpage of the comments listed in the temporary table cfound (made by the caller), with their product's
@@ -223,7 +228,7 @@ begin
   delete from productInfo where productInfo.productID = productID;
   delete from product2 where product2.id = productID;
   delete from product where product.id = productID;
-  update keyword kw set kw.productCount = (select count(distinct ck.productID) from commentKeyword ck where ck.keywordID = kw.id);
+  call sp_KeywordProductCount();
 end //
 
 -- The 10 most commented products, in class classID at level `level` and of brand brandID (0: any).
@@ -439,7 +444,7 @@ begin
   delete from productComment where productComment.id = commentID or productComment.parentID = commentID;
   delete from commentKeyword where commentKeyword.commentID = commentID;
   update productComment c set c.replyCount = greatest(c.replyCount - 1, 0) where c.id = v_parent;
-  update keyword kw set kw.productCount = (select count(distinct ck.productID) from commentKeyword ck where ck.keywordID = kw.id);
+  call sp_KeywordProductCount();
   call sp_ProductCommentStat(v_pid);
 end //
 
