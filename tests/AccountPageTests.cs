@@ -141,7 +141,7 @@ namespace Telnera.Tests
         public void J10_MessagesAreSentAndDeletedForOneSide()
         {
             string n, to;
-            Register(out to);
+            Site r = Register(out to);
             Site s = Register(out n);
             Func<string> ids = () => Convert.ToString(Db.Scalar("select group_concat(id order by id) from message where fromUserName=@p0", n));
             Func<string, string> flags = id => Convert.ToString(Db.Scalar("select concat(toDelete,fromDelete) from message where id=@p0", id));
@@ -149,12 +149,12 @@ namespace Telnera.Tests
             s.Post("/saveMsg.aspx", "msgto", to, "title", "t2", "content", "c2");
             string[] m = ids().Split(',');
             Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from message where id=@p0 and toUserName=@p1 and title='t1' and content='c1'", m[0], to)));
-            Assert.Contains("/receivebox.aspx", s.Get("/deleteMessage.aspx?messageID=" + m[0] + "&direction=to").Body);
-            Assert.Equal("01", flags(m[0]));
+            Assert.Contains("/receivebox.aspx", r.Get("/deleteMessage.aspx?messageID=" + m[0] + "&direction=to").Body);
+            Assert.Equal("10", flags(m[0]));
             Assert.Contains("请选择要删除的消息", s.Get("/batchDeleteMessage.aspx?direction=from&deleteIDS=").Body);
             Assert.Contains("/sendbox.aspx", s.Get("/batchDeleteMessage.aspx?direction=from&deleteIDS=" + m[0] + "," + m[1]).Body);
             Assert.Equal("11", flags(m[0]));
-            Assert.Equal("10", flags(m[1]));
+            Assert.Equal("01", flags(m[1]));
             Assert.True(LoggedIn(s)); // the session user was refreshed
         }
 

@@ -105,6 +105,17 @@ namespace Telnera.Tests
             Assert.Equal(3, BBSTopicManager.GetTopicBySearch(title, "title", 1, 5, ref pages, ref count).Count);
             Assert.Single(BBSTopicManager.GetTopicBySearch(title + "2u", "username", 1, 5, ref pages, ref count));
             Assert.Equal(3, BBSTopicManager.GetTopicBySearch(title, "keyword", 1, 5, ref pages, ref count).Count);
+
+            // the tag names held in memory follow a rename and a combine
+            Assert.Equal(title, TopicTagManager.GetTagByID(tag));
+            TopicTagManager.UpdateTagName(tag, title + "n");
+            Assert.Equal(title + "n", TopicTagManager.GetTagByID(tag));
+            NewTopic(title + "4", cls, title + "other");
+            int other = Convert.ToInt32(Db.Scalar("select id from bbskeyword where keyword=@p0", title + "other"));
+            Assert.Equal(title + "other", TopicTagManager.GetTagByID(other));
+            TopicTagManager.Combine(other, tag);
+            Assert.False(TopicTagManager.TopicTags.ContainsKey(other));
+            Assert.Equal(4, BBSTopicManager.GetTopicByTagID(tag, 1, 5, ref pages).Count);
         }
 
         [Fact]
@@ -216,7 +227,13 @@ namespace Telnera.Tests
             BBSBlockManager.NewClass(2, n + "b");
             int from = Convert.ToInt32(Db.Scalar("select id from bbsblock where name=@p0", n + "a"));
             int to = Convert.ToInt32(Db.Scalar("select id from bbsblock where name=@p0", n + "b"));
+            BBSSecondClassManager.NewClass(from, n + "x");
+            int older = Convert.ToInt32(Db.Scalar("select ID from bbssecondclass where className=@p0", n + "x"));
+            BBSSecondClassManager.UpdateSequence(older.ToString(), "0");
             BBSSecondClassManager.NewClass(from, n);
+            int newer = Convert.ToInt32(Db.Scalar("select ID from bbssecondclass where className=@p0", n));
+            int[] listed = BBSSecondClassManager.GetClass().Cast<DataRow>().Select(r => Convert.ToInt32(r["ID"])).ToArray();
+            Assert.True(Array.IndexOf(listed, older) < Array.IndexOf(listed, newer));
             Assert.False(BBSBlockManager.DeleteClass(from));
             BBSBlockManager.Combine(from, to);
             Assert.Equal(to, Convert.ToInt32(Db.Scalar("select classType from bbssecondclass where className=@p0", n)));

@@ -157,6 +157,13 @@ namespace Telnera.Tests
                         }
             }
             Assert.True(marked > 50);
+            MemoryStream gif = new MemoryStream();
+            using (Image i = Image.FromStream(new MemoryStream(png)))
+                i.Save(gif, ImageFormat.Gif);
+            string markedGif = Regex.Match(new Site().Upload("/bbsuploadimg.aspx", true, "File1", "a.gif", gif.ToArray(), click).Body, "/upimages/bbs/\\d+\\.gif").Value;
+            using (Image i = Image.FromFile(Site.Dir + markedGif))
+                Assert.Equal(ImageFormat.Gif, i.RawFormat); // kept in its own format
+            File.Delete(Site.Dir + markedGif);
             string act = Regex.Match(new Site().Upload("/actionuploadimg.aspx", true, "File1", "a.png", png, click).Body, "\\[img\\](/upimages/\\d+\\.png)").Groups[1].Value;
             Assert.Equal(png, File.ReadAllBytes(Site.Dir + act));
             File.Delete(Site.Dir + bbs);

@@ -158,6 +158,7 @@ namespace Telnera.Tests
             {
                 string html = Bar(m, cur, all);
                 Assert.Equal(want, Shape(html));
+                Assert.Equal(Regex.Matches(html, "<a ").Count, Regex.Matches(html, "</a>").Count);
                 if (all > 1)
                     Assert.Contains("href='" + Link(m, all == cur ? all - 1 : all) + "'", html);
                 // the jump list (not in NewPageProcess) holds every page, the current one selected
@@ -228,9 +229,9 @@ namespace Telnera.Tests
         [Theory]
         [InlineData("", "small", "/images/product/small_default.jpg")]
         [InlineData("", "x", "/images/product/default.jpg")]
-        [InlineData("a.jpg", "Middle", "/upImages/product/2345/2/middle_a.jpg")]
-        [InlineData("a.jpg", "between", "/upImages/product/2345/2/between_a.jpg")]
-        [InlineData("a.jpg", "", "/upImages/product/2345/2/a.jpg")]
+        [InlineData("a.jpg", "Middle", "/upimages/product/2345/2/middle_a.jpg")]
+        [InlineData("a.jpg", "between", "/upimages/product/2345/2/between_a.jpg")]
+        [InlineData("a.jpg", "", "/upimages/product/2345/2/a.jpg")]
         public void ProductImage(string path, string type, string want)
         {
             Assert.Equal(want, HandyProcess.ProcessProductImage(12345, path, type));

@@ -63,12 +63,12 @@ namespace Telnera.Tests
             Assert.Equal(new[] { a }, Ids(ProductManager.GetRelateProduct(b)));
             ProductManager.UpdateClickNum(a);
             Assert.Equal(new[] { a, b }, Ids(ProductManager.GetHotProduct(1, Id(root), 0)));
-            p.Money = 7.6;
+            p.Money = 19.99;
             ProductManager.UpdateProduct(p, Writer);
-            Assert.Equal(8.0, Convert.ToDouble(ProductManager.GetProductDRByID(b)["money"]));
+            Assert.Equal(19.99, Convert.ToDouble(ProductManager.GetProductDRByID(b)["money"]));
             p.Money = 0;
             ProductManager.UpdateProduct(p, Writer);
-            Assert.Equal(8.0, Convert.ToDouble(ProductManager.GetProductDRByID(b)["money"]));
+            Assert.Equal(19.99, Convert.ToDouble(ProductManager.GetProductDRByID(b)["money"]));
             DataRow path = ProductClassMemory.GetClassDRByClassID(Id(kid));
             Assert.Equal(new object[] { Id(root), Id(kid), DBNull.Value }, new[] { path["class1"], path["class2"], path["class3"] });
             ProductManager.DeleteProductByID(a);
@@ -125,6 +125,7 @@ namespace Telnera.Tests
             Assert.Equal(new[] { y, x }, Ids(BBSClassManager.GetChildClass(Id(r2))));
             BBSClassManager.Combine(x, Id(r2));
             Assert.Equal("", BBSClassManager.GetClassNameByID(x));
+            Assert.Null(ProductClassManager.ProductClasses[new Numeric(x)]);
             string name = Db.Unique("ren");
             ProductClassManager.UpdateProductClass(new ProductClass { ID = r2.ID, Name = name });
             Assert.Equal(name, ProductClassManager.ProductClasses[r2.ID].Name);
@@ -132,7 +133,7 @@ namespace Telnera.Tests
         }
 
         [Fact]
-        public void BbsClassDeleteRefusesWhileItHoldsChildrenOrProducts()
+        public void BbsClassWritesKeepBothClassListsInTreeOrderAndDeleteRefusesWhileItHoldsChildrenOrProducts()
         {
             string name = Db.Unique("bbs");
             BBSClassManager.NewClass(name);
@@ -140,6 +141,15 @@ namespace Telnera.Tests
             Assert.Equal(name, BBSClassManager.GetClassNameByID(id));
             BBSClassManager.UpdateClassName(id, name + "2");
             Assert.Equal(name + "2", BBSClassManager.GetClassNameByID(id));
+            Assert.Equal(name + "2", ProductClassManager.ProductClasses[new Numeric(id)].Name);
+            BBSClassManager.UpdateSequence(id, -1);
+            BBSClassManager.NewClass(name + "b");
+            int b = Convert.ToInt32(Db.Scalar("select id from bbsClass where className=@p0", name + "b"));
+            Assert.Equal(name + "b", ProductClassManager.ProductClasses[new Numeric(b)].Name);
+            Func<int[]> order = () => Ids(BBSClassManager.GetClass()).Where(i => i == id || i == b).ToArray();
+            Assert.Equal(new[] { id, b }, order());
+            BBSClassManager.UpdateSequence(id, 1);
+            Assert.Equal(new[] { b, id }, order());
             var child = NewClass(id, "ch");
             Assert.Equal(2, BBSClassManager.DeleteClass(id));
             NewProduct(child, Db.Unique("D"));

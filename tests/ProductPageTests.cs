@@ -25,9 +25,9 @@ namespace Telnera.Tests
                 Parent = new ProductClass { ID = new Numeric(parent) } }) : Convert.ToInt32(id);
         }
 
-        static byte[] Picture(ImageFormat format)
+        static byte[] Picture(ImageFormat format, int width = 300, int height = 200)
         {
-            using (Bitmap b = new Bitmap(300, 200))
+            using (Bitmap b = new Bitmap(width, height))
             using (MemoryStream ms = new MemoryStream())
             {
                 using (Graphics g = Graphics.FromImage(b))
@@ -70,11 +70,16 @@ namespace Telnera.Tests
             Assert.Equal("d“q", Col("product", "description", pid));
             AssertCopies(Folder(pid), image);
             Assert.False(File.Exists(Site.Dir + "/upimages/product/" + image));
-            // ImageProcess.SaveImage(url) downloads the picture the site now serves into the tests' own upimages/product
-            // (which, unlike the upload, it expects to exist)
-            Directory.CreateDirectory(AppDomain.CurrentDomain.BaseDirectory + "/upimages/product");
-            string saved = ImageProcess.SaveImage(Site.Url + "/upimages/product/" + GenerateProductImgPath.Generate2(pid) + "/" + image, "product");
-            Assert.True(File.Exists(AppDomain.CurrentDomain.BaseDirectory + saved.Replace('\\', '/')), saved);
+            // ImageProcess.SaveImage(url) downloads a picture the site serves into the tests' own upimages/member:
+            // one over 1024x768 shrunk to fit, a smaller .gif saved as it is
+            File.WriteAllBytes(Site.Dir + "/upimages/big.jpg", Picture(ImageFormat.Jpeg, 1300, 975));
+            File.WriteAllBytes(Site.Dir + "/upimages/small.gif", Picture(ImageFormat.Gif));
+            foreach (string[] c in new[] { new[] { "big.jpg", "1024x768" }, new[] { "small.gif", "300x200" } })
+            {
+                string saved = ImageProcess.SaveImage(Site.Url + "/upimages/" + c[0], "member");
+                using (Image i = Image.FromFile(AppDomain.CurrentDomain.BaseDirectory + saved.Replace('\\', '/')))
+                    Assert.Equal(c[1], i.Width + "x" + i.Height);
+            }
             Assert.Throws<Exception>(() => ImageProcess.SaveImage("file:///etc/a.jpg", "product"));
         }
 
@@ -117,6 +122,7 @@ namespace Telnera.Tests
             Site.Answer a = s.Upload("/saveProductImage.aspx", false, "UpFile", "i.png", png, "pid", pid.ToString(), "txt_title", "t", "txt_comment", "m");
             int image = int.Parse(a.Location.Substring(a.Location.IndexOf('=') + 1));
             AssertCopies(Folder(pid), (string)Col("productImage", "path", image));
+            Assert.Equal(200, s.Get(HandyProcess.ProcessProductImage(pid, Col("productImage", "path", image), "middle")).Status);
             Assert.Equal(image, Convert.ToInt32(Col("product", "imageID", pid)));
             s.Post("/saveProductImage.aspx", "reply", "yes", "parentID", image.ToString(), "txt_comment", "r");
             Assert.Equal(1, Convert.ToInt32(Col("productImage", "replyCount", image)));

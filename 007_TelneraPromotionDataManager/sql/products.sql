@@ -4,11 +4,11 @@ drop table if exists product, product2, bbsClass, productComment, keyword, comme
 
 -- class1..class5: the ids of the class path from the root down to classID (see fn_ClassAt).
 create table product (id int auto_increment primary key, name varchar(200) not null default '', factory varchar(200) not null default '',
-  money float not null default 0, minMoney float not null default 0, maxMoney float not null default 0, classID int not null default 0,
+  money double not null default 0, minMoney double not null default 0, maxMoney double not null default 0, classID int not null default 0,
   class1 int, class2 int, class3 int, class4 int, class5 int, brandID int not null default 0, imageID int not null default 0,
   imagePath varchar(200) not null default '', imageCount int not null default 0, url varchar(500) not null default '',
   description text, userID int not null default 0, userName varchar(100) not null default '', updateUserID int,
-  updateUserName varchar(100), CommentCount int not null default 0, average float not null default 0,
+  updateUserName varchar(100), CommentCount int not null default 0, average double not null default 0,
   latestCommentID int not null default 0, clickNum int not null default 0, isPromotion int not null default 0,
   insertTime datetime not null default current_timestamp, key(classID), key(brandID), key(name));
 -- The copy of product that the related-product search reads (refilled by sp_RefreshProduct2 at site start).
@@ -19,7 +19,7 @@ create table bbsClass (id int auto_increment primary key, className varchar(1000
   isUse int not null default 1, treesequence varchar(1000) not null default '', key(parentID));
 -- A top-level comment has parentID 0; its replies carry its id. status: 0 awaiting review, 1 approved, 2 refused.
 create table productComment (id int auto_increment primary key, productID int not null default 0, parentID int not null default 0,
-  score int not null default 0, money float not null default 0, buyTime varchar(100), title varchar(200) not null default '',
+  score int not null default 0, money double not null default 0, buyTime varchar(100), title varchar(200) not null default '',
   comment text, keyword varchar(500) not null default '', imageList varchar(500) not null default '', userID int not null default 0,
   userName varchar(100) not null default '', accountName varchar(100) not null default '', url varchar(500) not null default '',
   status int not null default 0, replyCount int not null default 0, replyTime datetime not null default current_timestamp,
@@ -198,7 +198,7 @@ begin
   insert into product2 select * from product;
 end //
 
-create procedure sp_NewProduct(productName varchar(200), factory varchar(200), price float, classID int, imagePath varchar(200),
+create procedure sp_NewProduct(productName varchar(200), factory varchar(200), price double, classID int, imagePath varchar(200),
   url varchar(500), description text, userID int, UserName varchar(100), brandID int)
 begin
   declare v_id int;
@@ -211,7 +211,7 @@ begin
 end //
 
 -- updateproduct.aspx sends no price or brand (0): the stored ones stay.
-create procedure sp_UpdateProduct(productID int, productName varchar(200), factory varchar(200), price int, classID int, brandID int,
+create procedure sp_UpdateProduct(productID int, productName varchar(200), factory varchar(200), price double, classID int, brandID int,
   description text, userID int, userName varchar(50))
 begin
   update product p set p.name = productName, p.factory = ifnull(factory, ''), p.money = if(price > 0, price, p.money), p.classID = classID,
@@ -389,7 +389,7 @@ create procedure sp_InitBrand(classID int)
       and not exists (select 1 from brand b where b.classID = classID and b.brandID = n.id) //
 
 -- insertTime: the given time, or now when empty.
-create procedure sp_NewProductComment(productID int, score int, money float, buyTime varchar(100), title varchar(200),
+create procedure sp_NewProductComment(productID int, score int, money double, buyTime varchar(100), title varchar(200),
   comment varchar(5000), keyword varchar(500), imageList varchar(500), userID int, UserName varchar(100), insertTime varchar(100),
   url varchar(500))
 begin
@@ -403,7 +403,7 @@ begin
   select v_id as id;
 end //
 
-create procedure sp_UpdateProductComment(commentID int, score int, money float, buyTime varchar(100), comment varchar(5000),
+create procedure sp_UpdateProductComment(commentID int, score int, money double, buyTime varchar(100), comment varchar(5000),
   imageList varchar(500), insertTime varchar(100))
 begin
   declare v_pid int;

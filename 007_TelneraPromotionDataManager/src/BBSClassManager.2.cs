@@ -111,7 +111,7 @@ namespace Telnera.Promotion.DataManager
 			string sqlStr = "insert into bbssecondclass(classType,className,IsUse) values(" + parentID + ",@className,1)";
 			Log.Info(sqlStr);
 			DataAccessFactory.GetDataAccess().ExecuteNonQuery(sqlStr, CommandType.Text, new IDataParameter[] { new SqlParameter("@className", className ?? string.Empty) });
-			Refresh();
+			BBSClassTreeSequenceRestruct();
 		}
 
 		public static DataRowCollection GetChildClass(int classID)

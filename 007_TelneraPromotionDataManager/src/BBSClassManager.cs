@@ -75,6 +75,7 @@ namespace Telnera.Promotion.DataManager
             DataAccessFactory.GetDataAccess().ExecuteNonQuery(sql, CommandType.Text, parms);
 
             Refresh();
+            ProductClassManager.Refresh();
         }
 
 		/// <summary>
@@ -85,7 +86,9 @@ namespace Telnera.Promotion.DataManager
             string sql = "insert into bbsclass(className,isUse) values(@className,1)";
             IDataParameter[] parms = new IDataParameter[] { new SqlParameter("@className", name ?? "") };
             DataAccessFactory.GetDataAccess().ExecuteNonQuery(sql, CommandType.Text, parms);
+            DataAccessFactory.GetDataAccess().ExecuteNonQuery("sp_ProductClassRestruct", CommandType.StoredProcedure);
             Refresh();
+            ProductClassManager.Refresh();
         }
 
 		/// <summary>
@@ -125,11 +128,11 @@ namespace Telnera.Promotion.DataManager
 		/// </summary>
         public static void UpdateSequence(int id, int sequence)
         {
-            // This writes the sequence column, but the cache is ordered by treesequence. A change
-            // here alters the cached order only if the database links the two columns.
             string sql = "update bbsclass set sequence=" + sequence + " where id=" + id;
             DataAccessFactory.GetDataAccess().ExecuteNonQuery(sql, CommandType.Text, null);
+            DataAccessFactory.GetDataAccess().ExecuteNonQuery("sp_ProductClassRestruct", CommandType.StoredProcedure);
             Refresh();
+            ProductClassManager.Refresh();
         }
 
         /// <summary>
@@ -149,6 +152,7 @@ namespace Telnera.Promotion.DataManager
             DataAccessFactory.GetDataAccess().ExecuteNonQuery(cmd);
 
             Refresh();
+            ProductClassManager.Refresh();
         }
 
         /// <summary>

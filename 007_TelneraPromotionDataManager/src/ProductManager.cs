@@ -288,10 +288,8 @@ static DataTable m_DT;
 			command.Parameters["@productName"].Value = product.Name;
 			command.Parameters.Add("@factory", System.Data.SqlDbType.VarChar, 200);
 			command.Parameters["@factory"].Value = product.Factory;
-			// Price goes in as Int here, so 19.99 is stored as 20, whereas NewProduct sends a
-			// Float.
-			command.Parameters.Add("@price", System.Data.SqlDbType.Int);
-			command.Parameters["@price"].Value = Convert.ToInt32(product.Money);
+			command.Parameters.Add("@price", System.Data.SqlDbType.Float);
+			command.Parameters["@price"].Value = product.Money;
 			command.Parameters.Add("@classID", System.Data.SqlDbType.Int);
 			command.Parameters["@classID"].Value = Convert.ToInt32(product.Class.ID.Value);
 			command.Parameters.Add("@brandID", System.Data.SqlDbType.Int);

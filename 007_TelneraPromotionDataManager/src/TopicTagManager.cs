@@ -85,6 +85,9 @@ namespace Telnera.Promotion.DataManager
 			string sql = "update bbskeyword set keyword=@keyword where id="+id;
 			IDataParameter[] parameters = new IDataParameter[]{ new SqlParameter("@keyword",newName == null ? string.Empty : newName) };
 			DataAccessFactory.GetDataAccess().ExecuteNonQuery(sql,CommandType.Text,parameters);
+
+			if(m_TagHash.ContainsKey(id))
+				m_TagHash[id] = newName == null ? string.Empty : newName;
 		}
 
 		/// <summary>
@@ -185,6 +188,9 @@ namespace Telnera.Promotion.DataManager
 
 			sql = "delete from bbskeyword where id="+combineFrom;
 			DataAccessFactory.GetDataAccess().ExecuteNonQuery(sql,CommandType.Text,null);
+
+			if(m_TagHash.ContainsKey(combineFrom))
+				m_TagHash.Remove(combineFrom);
 		}
 
 		/// <summary>

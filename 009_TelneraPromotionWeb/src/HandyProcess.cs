@@ -97,7 +97,7 @@ namespace Telnera.Promotion.Web {
                     case "between": itemImagePath = "between_" + itemImagePath; break;
                     case "middle": itemImagePath = "middle_" + itemImagePath; break;
                 }
-                return "/upImages/product/" + GenerateProductImgPath.Generate2(iPid) + "/" + itemImagePath;
+                return "/upimages/product/" + GenerateProductImgPath.Generate2(iPid) + "/" + itemImagePath;
             }
         }
         public static string ProcessMoney(object minMoney, object maxMoney) {

@@ -75,6 +75,8 @@ namespace Telnera.Promotion.Web {
             string itemPageBasePath = "\\upimages\\" + path;
             string itemLocationPage = AppDomain.CurrentDomain.BaseDirectory + itemPageBasePath;
             CheckUploadDirectory(itemLocationPage);
+            if (!Directory.Exists(itemLocationPage))
+                Directory.CreateDirectory(itemLocationPage);
             //获取一个随机数
             Random ran = new Random();
             int itemRand = ran.Next(1000, 9999);
@@ -85,20 +87,15 @@ namespace Telnera.Promotion.Web {
             //判断图片是否超过指定大小，如果超过则压缩。
             Image itemImage = Image.FromFile(LocationAllPage.Replace('\\', '/'));
 
-            Graphics g = Graphics.FromImage(itemImage);
-            if (itemImage.Width >= 1024 || itemImage.Height > 768) {
-                if (itemImage.Width / 1024 > itemImage.Height / 768)
-                    g.DrawImage(itemImage, 0, 0, 1024, Convert.ToInt32(itemImage.Height * itemImage.Width / 1024));
-                else
-                    g.DrawImage(itemImage, 0, 0, Convert.ToInt32(itemImage.Height * itemImage.Width / 1024), 768);
-            } else {
-                g.DrawImage(itemImage, 0, 0, itemImage.Width, itemImage.Height);
-            }
             string logDate = DateTime.Now.Ticks.ToString() + itemRand.ToString() + fileExtension;
 
             string localtionAll = itemLocationPage + "\\" + logDate;
 
-            itemImage.Save(localtionAll.Replace('\\', '/'));
+            if (itemImage.Width >= 1024 || itemImage.Height > 768)
+                CompressImage(LocationAllPage, localtionAll, 1024, 768);
+            else
+                itemImage.Save(localtionAll.Replace('\\', '/'));
+            itemImage.Dispose();
 
             string ImageSaveFullPath = itemPageBasePath + "/" + logDate;
 

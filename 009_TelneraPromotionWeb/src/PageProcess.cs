@@ -44,7 +44,7 @@ namespace Telnera.Promotion.Web
 				// next always points to page 2.
 				if(1==currentPage)
 				{
-					strResult+="<a href='"+url+"&currentPage=2'><font color='#565656'>下一页</font>";
+					strResult+="<a href='"+url+"&currentPage=2'><font color='#565656'>下一页</font></a>";
 				}
 				else if(currentPage==allPage)
 				{
@@ -216,7 +216,7 @@ namespace Telnera.Promotion.Web
 					strResult+="<font color='565656'>页</font>&nbsp;";
 					if(1==currentPage)
 					{
-						strResult+="<a href='"+url+"/2'><font color='#565656'>下一页</font>";
+						strResult+="<a href='"+url+"/2'><font color='#565656'>下一页</font></a>";
 					}
 					else if(currentPage==allPage)
 					{
@@ -225,7 +225,7 @@ namespace Telnera.Promotion.Web
 					else
 					{
 						strResult+="<a href='"+url+"/"+(currentPage-1).ToString()+"'><font color='#565656'>上一页</font></a>&nbsp;";
-						strResult+="<a href='"+url+"/"+(currentPage+1).ToString()+"'><font color='#565656'>下一页</font>";
+						strResult+="<a href='"+url+"/"+(currentPage+1).ToString()+"'><font color='#565656'>下一页</font></a>";
 					}
 					return strResult;
 				}
@@ -255,12 +255,12 @@ namespace Telnera.Promotion.Web
 						strResult+="<font color='565656'>页</font>&nbsp;";
 						if(1==currentPage)
 						{
-							strResult+="<a href='"+url+"/2'><font color='#565656'>下一页</font>";
+							strResult+="<a href='"+url+"/2'><font color='#565656'>下一页</font></a>";
 						}
 						else
 						{
 							strResult+="<a href='"+url+"/"+(currentPage-1).ToString()+"'><font color='#565656'> 上一页</font></a>&nbsp;";
-							strResult+="<a href='"+url+"/"+(currentPage+1).ToString()+"'><font color='#565656'>下一页</font>";
+							strResult+="<a href='"+url+"/"+(currentPage+1).ToString()+"'><font color='#565656'>下一页</font></a>";
 						}
 						return strResult;
 					}
@@ -303,7 +303,7 @@ namespace Telnera.Promotion.Web
 						else
 						{
 							strResult+="<a href='"+url+"/"+(currentPage-1).ToString()+"'><font color='#565656'> 上一页</font></a>&nbsp;";
-							strResult+="<a href='"+url+"/"+(currentPage+1).ToString()+"'><font color='#565656'>下一页</font>";
+							strResult+="<a href='"+url+"/"+(currentPage+1).ToString()+"'><font color='#565656'>下一页</font></a>";
 						}
 						return strResult;
 					}
@@ -345,7 +345,7 @@ namespace Telnera.Promotion.Web
 				strResult+="<font color='565656'>页</font>&nbsp;";
 				if(1==currentPage)
 				{
-					strResult+="<a href='"+url.Replace("[page]","2")+"'><font color='#565656'>下一页</font>";
+					strResult+="<a href='"+url.Replace("[page]","2")+"'><font color='#565656'>下一页</font></a>";
 				}
 				else if(currentPage==allPage)
 				{
@@ -354,7 +354,7 @@ namespace Telnera.Promotion.Web
 				else
 				{
 					strResult+="<a href='"+url.Replace("[page]",(currentPage-1).ToString())+"'><font color='#565656'>上一页</font></a>&nbsp;";
-					strResult+="<a href='"+url.Replace("[page]",(currentPage+1).ToString())+"'><font color='#565656'>下一页</font>";
+					strResult+="<a href='"+url.Replace("[page]",(currentPage+1).ToString())+"'><font color='#565656'>下一页</font></a>";
 				}
 				return strResult;
 			}
@@ -503,7 +503,7 @@ namespace Telnera.Promotion.Web
 				strResult+="<font color='565656'>页</font>&nbsp;";
 				if(1==currentPage)
 				{
-					strResult+="<a href='"+StaticManager.GetStaticUrl(url.Replace("[page]","2"))+"'><font color='#565656'>下一页</font>";
+					strResult+="<a href='"+StaticManager.GetStaticUrl(url.Replace("[page]","2"))+"'><font color='#565656'>下一页</font></a>";
 				}
 				else if(currentPage==allPage)
 				{
@@ -512,7 +512,7 @@ namespace Telnera.Promotion.Web
 				else
 				{
 					strResult+="<a href='"+StaticManager.GetStaticUrl(url.Replace("[page]",(currentPage-1).ToString()))+"'><font color='#565656'>上一页</font></a>&nbsp;";
-					strResult+="<a href='"+StaticManager.GetStaticUrl(url.Replace("[page]",(currentPage+1).ToString()))+"'><font color='#565656'>下一页</font>";
+					strResult+="<a href='"+StaticManager.GetStaticUrl(url.Replace("[page]",(currentPage+1).ToString()))+"'><font color='#565656'>下一页</font></a>";
 
 				}
 				return strResult;

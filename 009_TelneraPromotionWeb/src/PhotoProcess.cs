@@ -17,12 +17,13 @@ namespace Telnera.Promotion.Common
 		{
 			path = path.Replace('\\', '/');
 			Image image;
+			ImageFormat format;
 			using (MemoryStream ms = new MemoryStream(File.ReadAllBytes(path)))
 			using (Image source = Image.FromStream(ms))
 			{
 				image = new Bitmap(source);
+				format = source.RawFormat;
 			}
-			ImageFormat format = Path.GetExtension(path).ToLower() == ".png" ? ImageFormat.Png : ImageFormat.Jpeg;
 			using (image)
 			using (Graphics g = Graphics.FromImage(image))
 			using (Font font = new Font(FontFamily.GenericSansSerif, Math.Max(8, image.Height / 20), GraphicsUnit.Pixel))

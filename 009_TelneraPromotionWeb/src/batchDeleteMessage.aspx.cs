@@ -22,11 +22,11 @@ namespace Telnera.Promotion.Web
 			else
 			{
 				string direction = Request["direction"];
-				MessageDirection messageDirection = MessageDirection.From;
+				MessageDirection messageDirection = MessageDirection.To;
 				string returnURL = "/sendbox.aspx";
 				if(direction.ToLower()=="to")
 				{
-					messageDirection = MessageDirection.To;
+					messageDirection = MessageDirection.From;
 					returnURL = "/receivebox.aspx";
 				}
 				string[] ids = deleteIDS.Split((','));

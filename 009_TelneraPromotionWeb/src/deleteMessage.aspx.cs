@@ -15,11 +15,11 @@ namespace Telnera.Promotion.Web
 			// 在此处放置用户代码以初始化页面
 			int messageID = Convert.ToInt32(Request["messageID"]);
 			string direction = Request["direction"];
-			MessageDirection messageDirection = MessageDirection.From;
+			MessageDirection messageDirection = MessageDirection.To;
 			string returnURL = "/sendbox.aspx";
 			if(direction.ToLower()=="to")
 			{
-				messageDirection = MessageDirection.To;
+				messageDirection = MessageDirection.From;
 				returnURL = "/receivebox.aspx";
 			}
 			MessageManager.DeteleMessageByID(messageDirection,messageID);
