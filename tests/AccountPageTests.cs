@@ -113,6 +113,9 @@ namespace Telnera.Tests
             string id = Col("id", n);
             Assert.Equal("/memberCenter.aspx", s.Post("/personFinish.aspx", "userName", n, "gender", "0", "userID", id, "year", "1980",
                 "province", "11", "city", "1101", "profilePage", "http://me.example", "Image", "3", "aboutMyself", "hi").Location);
+            string o;
+            Assert.Contains("不是有效用户", Register(out o).Post("/personFinish.aspx", "userName", n, "gender", "1", "userID", id, "year", "1990",
+                "province", "11", "city", "1101", "profilePage", "", "Image", "1", "aboutMyself", "other").Body);   // not its own row
             Assert.Equal("0|1980|11|1101|http://me.example|3|hi", string.Join("|", "sex birthYear provinceID cityID web head introduction".Split(' ').Select(c => Col(c, n))));
             Assert.Equal("/index.aspx", s.Post("/companyFinish.aspx", "companyName", "Co", "contactMan", "Li", "phone", "123",
                 "province", "12", "city", "1201", "oicq", "9", "msn", "m", "companySite", "http://co.example").Location);
@@ -145,12 +148,19 @@ namespace Telnera.Tests
             Site s = Register(out n);
             Func<string> ids = () => Convert.ToString(Db.Scalar("select group_concat(id order by id) from message where fromUserName=@p0", n));
             Func<string, string> flags = id => Convert.ToString(Db.Scalar("select concat(toDelete,fromDelete) from message where id=@p0", id));
+            Assert.Contains("请先登录", new Site().Post("/saveMsg.aspx", "msgto", to, "title", "t0", "content", "c0").Body);
+            Assert.Contains("收信人不存在", s.Post("/saveMsg.aspx", "title", "t0", "content", "c0").Body);
             Assert.Equal("/sendBox.aspx", s.Post("/saveMsg.aspx", "msgto", to + " ", "title", "t1", "content", "c1").Location);
             s.Post("/saveMsg.aspx", "msgto", to, "title", "t2", "content", "c2");
             string[] m = ids().Split(',');
             Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from message where id=@p0 and toUserName=@p1 and title='t1' and content='c1'", m[0], to)));
             Assert.Contains("/receivebox.aspx", r.Get("/deleteMessage.aspx?messageID=" + m[0] + "&direction=to").Body);
             Assert.Equal("10", flags(m[0]));
+            string x;
+            Site o = Register(out x);                               // neither its sender nor its recipient
+            Assert.Contains("不是有效用户", o.Get("/deleteMessage.aspx?messageID=" + m[1] + "&direction=to").Body);
+            o.Get("/batchDeleteMessage.aspx?direction=to&deleteIDS=" + m[1]);
+            Assert.Contains("不是有效用户", new Site().Get("/batchDeleteMessage.aspx?direction=from&deleteIDS=" + m[1]).Body);
             Assert.Contains("请选择要删除的消息", s.Get("/batchDeleteMessage.aspx?direction=from&deleteIDS=").Body);
             Assert.Contains("/sendbox.aspx", s.Get("/batchDeleteMessage.aspx?direction=from&deleteIDS=" + m[0] + "," + m[1]).Body);
             Assert.Equal("11", flags(m[0]));

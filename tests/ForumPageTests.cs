@@ -13,9 +13,9 @@ namespace Telnera.Tests
         static int Int(string sql, params object[] values) { return Convert.ToInt32(Db.Scalar(sql, values)); }
 
         /// <summary>A fresh ordinary member, registered and so logged in.</summary>
-        static Site Member()
+        static Site Member(string n = null)
         {
-            string n = Db.Unique("fu");
+            n = n ?? Db.Unique("fu");
             Site s = new Site();
             s.Post("/reg3.aspx", "name", n, "password", "p", "email", n + "@site.example", "userType", "0");
             return s;
@@ -44,6 +44,9 @@ namespace Telnera.Tests
             Assert.Equal(0, Int("select count(*) from bbssecondclass where ClassName=@p0", u + "x"));
             int root = NewClass(admin, 0, u + "r"), child = NewClass(admin, root, u + "c"), grand = NewClass(admin, child, u + "g"), other = NewClass(admin, 0, u + "o");
             Assert.Equal(3, Int("select classLevel from bbssecondclass where ID=@p0", grand));
+            Member().Post("/updateBBSClass.aspx", "id", other.ToString(), "className", u + "o1", "sequence", "4", "memo", "m1");
+            Member().Post("/updatebbssecondclasssequence.aspx", "checkID", other.ToString(), "sequence" + other, "4");
+            Assert.Equal(1, Int("select Sequence from bbssecondclass where ClassName=@p0", u + "o"));
             admin.Post("/updateBBSClass.aspx", "id", other.ToString(), "className", u + "o2", "sequence", "5", "memo", "m2");
             Assert.Equal(5, Int("select Sequence from bbssecondclass where ClassName=@p0 and Memo='m2'", u + "o2"));
 
@@ -76,6 +79,7 @@ namespace Telnera.Tests
             int a = Int("select id from bbsblock where name=@p0", u + "a"), b = Int("select id from bbsblock where name=@p0", u + "b");
             Db.Exec("insert into bbssecondclass(ClassName,classType) values(@p0,@p1)", u, a);
             Assert.Equal(302, Member().Post("/admin/action/blockcombine.aspx", "combineFrom", a.ToString(), "combineTo", b.ToString()).Status);
+            Assert.Equal(302, Member().Post("/admin/action/updateblocksequence.aspx", "id", b.ToString(), "sequence", "8").Status);
             Site admin = new Site().AsAdmin();
             admin.Post("/admin/action/updateblocksequence.aspx", "id", b.ToString(), "sequence", "9");
             Assert.Equal(9, Int("select sequence from bbsblock where id=@p0", b));
@@ -87,15 +91,17 @@ namespace Telnera.Tests
         [Fact]
         public void J23_TopicsAreUpdatedPinnedGivenImagesAndDeleted()
         {
-            string u = Db.Unique("ft");
-            Site admin = new Site().AsAdmin(), member = Member();
+            string u = Db.Unique("ft"), n = Db.Unique("fu");
+            Site admin = new Site().AsAdmin(), member = Member(n);
             int t = NewTopic(u), c = NewClass(admin, 0, u + "c");
             string[] update = { "topicID", t.ToString(), "title", u + "2", "childType", c.ToString(), "createType", "1", "keyword", "kw", "HTMLFormat", "body" };
-            new Site().Post("/updateTopic.aspx", update);
+            member.Post("/updateTopic.aspx", update);               // not its writer
             Assert.Equal(0, Int("select count(*) from bbstopic where title=@p0", u + "2"));
             Assert.Equal("/topic/" + c + "/" + t, admin.Post("/updateTopic.aspx", update).Location);
             Assert.Equal(1, Int("select count(*) from bbstopic where id=@p0 and title=@p1 and classID=@p2 and createType=1 and keyword='kw'", t, u + "2", c));
 
+            member.Get("/SetTopicTop.aspx?topicID=" + t);
+            Assert.Equal(0, Int("select istop from bbstopic where id=@p0", t));
             admin.Get("/SetTopicTop.aspx?topicID=" + t);
             Assert.Equal(1, Int("select istop from bbstopic where id=@p0", t));
             member.Get("/saveTopicImage.aspx?topicID=" + t + "&imagePath=/x.jpg");
@@ -104,8 +110,10 @@ namespace Telnera.Tests
             admin.Get("/deleteTopicImage.aspx?topicID=" + t);
             Assert.Equal("", Db.Scalar("select imagePath from bbstopic where id=@p0", t));
 
-            Assert.Equal(200, member.Get("/deletetopic.aspx?topicID=" + t).Status);
+            Assert.Equal(200, member.Get("/deletetopic.aspx?topicID=" + t + "&userName=" + n).Status);
             Assert.Equal(1, Int("select count(*) from bbstopic where id=@p0", t));
+            Db.Exec("update bbstopic set userName=@p0 where id=@p1", n, t);
+            Assert.Equal("/topic/" + c + "/" + t, member.Post("/updateTopic.aspx", update).Location);   // its writer
             Assert.Equal("/club.aspx", admin.Get("/deletetopic.aspx?topicID=" + t).Location);
             Assert.Equal(0, Int("select count(*) from bbstopic where id=@p0", t) + Int("select count(*) from bbspost where topicID=@p0", t));
         }
@@ -181,6 +189,7 @@ namespace Telnera.Tests
         {
             string u = Db.Unique("fe");
             Site admin = new Site().AsAdmin(), member = Member();
+            Assert.Contains("请先登录", new Site().Post("/newaction.aspx", "title", u).Body);
             string to = admin.Post("/newaction.aspx", "title", u, "companyName", u + "co", "form_forumid", "3", "province", "11", "city", "12",
                 "message", "m", "start_time", "2024-03-01", "end_time", "2024-03-31").Location;
             int a = Int("select id from content where title=@p0 and companyName=@p1 and End_Time='2024-03-31'", u, u + "co");

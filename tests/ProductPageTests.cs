@@ -92,6 +92,8 @@ namespace Telnera.Tests
                 "productClass", Root.ToString(), "description", "d2");
             Assert.Equal("/product.aspx?pid=" + pid, a.Location);
             Assert.Equal("renamed|F2|d2|" + Root + "|admin", Db.Scalar("select concat_ws('|',name,factory,description,classID,updateUserName) from product where id=@p0", pid));
+            new Site().Get("/deleteProduct.aspx?productID=" + pid);
+            Assert.Equal(1, Count("product where id=@p0", pid));
             s.Get("/deleteProduct.aspx?productID=" + pid);
             Assert.Equal(0, Count("product where id=@p0", pid));
         }
@@ -101,10 +103,14 @@ namespace Telnera.Tests
         {
             Site s = new Site().AsAdmin();
             int pid = AddProduct(s, Db.Unique("pp"), 0, "", new byte[0]);
-            new Site().Get("/SetProductPromtion.aspx?productID=" + pid);
+            string user = Db.Unique("pu");
+            Site member = new Site();
+            member.Post("/reg3.aspx", "name", user, "password", "pw", "email", user + "@site.example", "userType", "0");
+            member.Get("/SetProductPromtion.aspx?productID=" + pid);
             Assert.Equal(0, Convert.ToInt32(Col("product", "isPromotion", pid)));
             s.Get("/SetProductPromtion.aspx?productID=" + pid);
             Assert.Equal(1, Convert.ToInt32(Col("product", "isPromotion", pid)));
+            Assert.Contains("请先登录", new Site().Post("/SaveProductInfo.aspx", "productID", pid.ToString(), "title", "t", "url", "http://i").Body);
             Assert.Equal("/product.aspx?pid=" + pid, s.Post("/SaveProductInfo.aspx", "productID", pid.ToString(), "title", "t", "url", "http://i").Location);
             Assert.Equal("t|http://i|admin", Db.Scalar("select concat_ws('|',title,url,userName) from productInfo where productID=@p0", pid));
         }
@@ -132,6 +138,9 @@ namespace Telnera.Tests
             body = s.Upload("/action/commentUploadImage.aspx", false, "UpFile", "c.png", png, "productID", pid.ToString()).Body;
             string small = Regex.Match(body, @"/small_([^']+)'").Groups[1].Value;
             AssertCopies(Folder(pid), small);
+            Assert.Contains("文件名不能为空", s.Upload("/action/commentUploadImage.aspx", false, "UpFile", "", new byte[0], "productID", pid.ToString()).Body);
+
+            Assert.Contains("不是有效用户", new Site().Get("/deleteProductImage.aspx?imageID=" + image + "&productID=" + pid).Body);
 
             Assert.Equal("/product/" + pid + "/1", s.Get("/deleteProductImage.aspx?imageID=" + image + "&productID=" + pid).Location);
             Assert.Equal(0, Count("productImage where productID=@p0", pid));
@@ -158,7 +167,7 @@ namespace Telnera.Tests
             a = other.Post("/saveProductComment.aspx", "userName", user, "userPass", "pw", "productID", p, "score", "1", "comment", "z");
             string own = a.Location.Substring(a.Location.IndexOf('=') + 1);
             Assert.Equal(user, Col("productComment", "userName", own));
-            Assert.Contains("不是有效用户", other.Get("/Delete/deleteComment.aspx?userName=admin&commentID=" + cid).Body);
+            Assert.Contains("不是有效用户", other.Get("/Delete/deleteComment.aspx?userName=" + user + "&commentID=" + cid).Body);
             other.Get("/Delete/deleteComment.aspx?userName=" + user + "&commentID=" + own);
             Assert.Equal("1", Convert.ToString(Db.Scalar("select count(*) from productComment where productID=@p0 and parentID=0", p)));
         }

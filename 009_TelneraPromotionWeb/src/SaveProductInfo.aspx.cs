@@ -17,6 +17,12 @@ namespace Telnera.Promotion.Web
 	{
 		private void Page_Load(object sender, System.EventArgs e)
 		{
+			if(!SessionManager.IsLogin(this))
+			{
+				Response.Write("<script>alert('请先登录');</script>");
+				Response.Write("<script>window.history.go(-1);</script>");
+				return;
+			}
 			int productID=Convert.ToInt32(Request["productID"]);
 			string title=Request["title"];
 			string url=Request["url"];

@@ -17,7 +17,7 @@ namespace Telnera.Promotion.Web
 
 		private void Page_Load(object sender, System.EventArgs e)
 		{
-			if(!SessionManager.IsLogin(this))
+			if(!SessionManager.IsSuperUser(this))
 			{
 				return ;
 			}

@@ -14,7 +14,13 @@ namespace Telnera.Promotion.Web
 		{
 			// 在此处放置用户代码以初始化页面
 			string deleteIDS = Request["deleteIDS"];
-			if(deleteIDS==null || deleteIDS.Trim()=="")
+			User user = SessionManager.GetUser(this);
+			if(user==null)
+			{
+				Response.Write("<script>alert('不是有效用户，请重新登录');</script>");
+				Response.Write("<script>window.history.go(-1);</script>");
+			}
+			else if(deleteIDS==null || deleteIDS.Trim()=="")
 			{
 				Response.Write("<script>alert('请选择要删除的消息');</script>");
 				Response.Write("<script>window.history.go(-1);</script>");
@@ -24,19 +30,21 @@ namespace Telnera.Promotion.Web
 				string direction = Request["direction"];
 				MessageDirection messageDirection = MessageDirection.To;
 				string returnURL = "/sendbox.aspx";
+				string owner = "fromuserID";
 				if(direction.ToLower()=="to")
 				{
 					messageDirection = MessageDirection.From;
 					returnURL = "/receivebox.aspx";
+					owner = "touserID";
 				}
 				string[] ids = deleteIDS.Split((','));
 				foreach (string s in ids)
 				{
 					int id = Convert.ToInt32(s);
-					MessageManager.DeteleMessageByID(messageDirection,id);
+					if(Convert.ToInt32(MessageManager.GetMessageByID(id)[owner])==user.UserID)
+						MessageManager.DeteleMessageByID(messageDirection,id);
 				}
 				
-				User user = SessionManager.GetUser(this);
 				user = UserManager.Login(user.UserName,user.Password);
 				SessionManager.AddUser(this,user);
 				Response.Write("<script>alert('删除成功');</script>");

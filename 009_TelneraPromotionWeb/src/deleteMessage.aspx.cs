@@ -17,13 +17,21 @@ namespace Telnera.Promotion.Web
 			string direction = Request["direction"];
 			MessageDirection messageDirection = MessageDirection.To;
 			string returnURL = "/sendbox.aspx";
+			string owner = "fromuserID";
 			if(direction.ToLower()=="to")
 			{
 				messageDirection = MessageDirection.From;
 				returnURL = "/receivebox.aspx";
+				owner = "touserID";
+			}
+			User user = SessionManager.GetUser(this);
+			if(user==null || Convert.ToInt32(MessageManager.GetMessageByID(messageID)[owner])!=user.UserID)
+			{
+				Response.Write("<script>alert('不是有效用户，请重新登录');</script>");
+				Response.Write("<script>window.history.go(-1);</script>");
+				return;
 			}
 			MessageManager.DeteleMessageByID(messageDirection,messageID);
-			User user = SessionManager.GetUser(this);
 			user = UserManager.Login(user.UserName,user.Password);
 			SessionManager.AddUser(this,user);
 			Response.Write("<script>alert('删除成功');</script>");

@@ -11,6 +11,11 @@ namespace Telnera.Promotion.Web
 		private void Page_Load(object sender, System.EventArgs e)
 		{
 			// 在此处放置用户代码以初始化页面
+			if(!SessionManager.IsSuperUser(this))
+			{
+				Response.Write("<script>window.history.go(-1);</script>");
+				return;
+			}
 			int productID = Convert.ToInt32(Request["productID"]);
 			ProductManager.DeleteProductByID(productID);
 			Response.Write("<script>window.history.go(-1);</script>");

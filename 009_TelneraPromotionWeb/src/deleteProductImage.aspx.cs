@@ -13,6 +13,13 @@ namespace Telnera.Promotion.Web
 		{
 			int imageID = Convert.ToInt32(Request["imageID"]);
 			int productID = Convert.ToInt32(Request["productID"]);
+			System.Data.DataRow image = ProductImageManager.GetProductImageByID(imageID);
+			if(image==null || !SessionManager.IsWriter(image["userName"].ToString(),this))
+			{
+				Response.Write("<script>alert('不是有效用户，请重新登录');</script>");
+				Response.Write("<script>window.history.go(-1);</script>");
+				return;
+			}
 			ProductImageManager.DeleteProductImageByID(imageID);
 			Response.Redirect("/product/"+productID+"/1");
 			return;

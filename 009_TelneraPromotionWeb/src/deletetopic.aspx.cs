@@ -18,7 +18,8 @@ namespace Telnera.Promotion.Web
 		private void Page_Load(object sender, System.EventArgs e)
 		{
 			User loginUser=SessionManager.GetUser(this);
-			string userName = Request["userName"];
+			System.Data.DataRow topic = BBSTopicManager.GetTopicByID(Convert.ToInt32(Request.QueryString["topicID"]));
+			string userName = topic==null ? null : topic["userName"].ToString();
 			//只有管理员和贴子的发贴人才能直接删除
 			if(loginUser!=null)
 			{

@@ -19,6 +19,12 @@ namespace Telnera.Promotion.Web
 	
 		private void Page_Load(object sender, System.EventArgs e)
 		{
+			if(!SessionManager.IsLogin(this))
+			{
+				Response.Write("<script>alert('请先登录');</script>");
+				Response.Write("<script>window.history.go(-1);</script>");
+				return;
+			}
 			//取得HTML中的数据
 			string title=Server.HtmlEncode(Request.Form["title"]);
 			string companyName=Server.HtmlEncode(Request.Form["companyName"]);

@@ -30,7 +30,13 @@ namespace Telnera.Promotion.Web
 			string msn="";
 			string img=Request.Form["Image"];
 			string aboutMyself=Request.Form["aboutMyself"];
-
+			User loginUser=SessionManager.GetUser(this);
+			if(loginUser==null || (loginUser.UserID!=userID && !loginUser.IsSuperUser))
+			{
+				Response.Write("<script>alert('不是有效用户，请重新登录');</script>");
+				Response.Write("<script>window.history.go(-1);</script>");
+				return;
+			}
 
 			User user=new User();
 			user.UserID=userID;
@@ -46,7 +52,7 @@ namespace Telnera.Promotion.Web
 			user.Introduction=aboutMyself;
 			UserManager.UpdateUser(user);
 			//跳转页面
-			if(userID == SessionManager.GetUser(this).UserID)
+			if(userID == loginUser.UserID)
 				Response.Redirect("/memberCenter.aspx");
 			else
 				Response.Redirect("/profile.aspx?uid="+userID.ToString());

@@ -17,9 +17,21 @@ namespace Telnera.Promotion.Web
 	
 		private void Page_Load(object sender, System.EventArgs e)
 		{
+			if(!SessionManager.IsLogin(this))
+			{
+				Response.Write("<script>alert('请先登录');</script>");
+				Response.Write("<script>window.history.go(-1);</script>");
+				return;
+			}
 			//消息
-			string msgto=Request["msgto"].ToString().Trim();
+			string msgto=(""+Request["msgto"]).Trim();
 			User toUser=UserManager.GetUserByName(msgto);
+			if(toUser==null)
+			{
+				Response.Write("<script>alert('收信人不存在');</script>");
+				Response.Write("<script>window.history.go(-1);</script>");
+				return;
+			}
 			string title=Request["title"];
 			string content=Request["content"];
 			Message msg=new Message();

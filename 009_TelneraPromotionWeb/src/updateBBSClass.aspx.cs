@@ -19,6 +19,11 @@ namespace Telnera.Promotion.Web
 		
 		private void Page_Load(object sender, System.EventArgs e)
 		{
+			if(!Convert.ToBoolean(Session["admin"]))
+			{
+				Response.Redirect("login.aspx");
+				return;
+			}
 			string id = Request["id"];
 			string className = Request["className"];
 			int sequence = Convert.ToInt32(Request["sequence"]);

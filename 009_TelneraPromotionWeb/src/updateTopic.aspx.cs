@@ -17,7 +17,8 @@ namespace Telnera.Promotion.Web
 	
 		private void Page_Load(object sender, System.EventArgs e)
 		{
-            if (!SessionManager.IsLogin(this))
+            System.Data.DataRow row = BBSTopicManager.GetTopicByID(Convert.ToInt32(Request.Form["topicID"]));
+            if (row == null || !(SessionManager.IsPoster(row["userName"], this) || SessionManager.IsPoster(this)))
             {
                 return;
             }

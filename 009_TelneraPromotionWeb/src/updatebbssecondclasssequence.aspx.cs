@@ -19,8 +19,13 @@ namespace Telnera.Promotion.Web
 	
 		private void Page_Load(object sender, System.EventArgs e)
 		{
+			if(!Convert.ToBoolean(Session["admin"]))
+			{
+				Response.Redirect("login.aspx");
+				return;
+			}
 			
-			Label1.Text = Request.Form["checkID"];
+			Label1.Text = Server.HtmlEncode(Request.Form["checkID"]);
 			string checkID = Request.Form["checkID"].Trim();
 			
 			string[] checkIDS=	checkID.Split(',');
@@ -32,7 +37,7 @@ namespace Telnera.Promotion.Web
 				else
 					sequence = sequence + "," + Request.Form["sequence" + id].Trim();
 			}
-			Label2.Text = sequence;
+			Label2.Text = Server.HtmlEncode(sequence);
 			BBSSecondClassManager.UpdateSequence(checkID,sequence);			
 			Response.Write("<script>window.history.go(-1);</script>");
 		}

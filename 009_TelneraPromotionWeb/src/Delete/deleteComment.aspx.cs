@@ -12,8 +12,9 @@ namespace Telnera.Promotion.Web.Delete
 		private void Page_Load(object sender, System.EventArgs e)
 		{
 			// 在此处放置用户代码以初始化页面
-			string userName = Request["userName"];
 			int commentID = Convert.ToInt32(Request["commentID"]);
+			System.Data.DataRowCollection comment = ProductCommentManager.GetCommentByID(commentID);
+			string userName = comment.Count>0 ? comment[0]["userName"].ToString() : null;
 			if(SessionManager.IsWriter(userName,this))
 			{
 				ProductCommentManager.DeletCommentByID(commentID);

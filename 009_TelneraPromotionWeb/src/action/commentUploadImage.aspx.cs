@@ -30,6 +30,11 @@ namespace Telnera.Promotion.Web.action
 			{
                 UploadFileName = ImageProcess.SaveImage(Request.Files["UpFile"],"product");	
 			}
+			if(UploadFileName == "")
+			{
+				Response.Write("<script>alert('文件名不能为空!');</script>");
+				return;
+			}
 
 			string physicImagePath = System.AppDomain.CurrentDomain.BaseDirectory;
 			physicImagePath += "\\upimages\\product";

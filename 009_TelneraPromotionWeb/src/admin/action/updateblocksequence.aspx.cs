@@ -16,6 +16,11 @@ namespace Telnera.Promotion.Web.admin.action
 
 		private void Page_Load(object sender, System.EventArgs e)
 		{
+			if(!Convert.ToBoolean(Session["admin"]))
+			{
+				Response.Redirect("/admin/login.aspx");
+				return;
+			}
 			int id = Convert.ToInt32(Request.Form["id"]);
 			int sequence = Convert.ToInt32(Request.Form["sequence"]);
 			Telnera.Promotion.DataManager.BBSBlockManager.UpdateSequence(id,sequence);
