@@ -99,7 +99,7 @@ namespace Telnera.Tests
         }
 
         [Fact]
-        public void J14_J15_PromoteProductWhenLoggedInAndSaveAnInformationLink()
+        public void J14_J15_PromoteProductAsSuperUserAndSaveAnInformationLink()
         {
             Site s = new Site().AsAdmin();
             int pid = AddProduct(s, Db.Unique("pp"), 0, "", new byte[0]);
