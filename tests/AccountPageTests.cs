@@ -70,8 +70,8 @@ namespace Telnera.Tests
             Assert.Equal("/login.aspx", s.Get(nobody).Location);   // not the super user
             s = new Site();
             Site.Answer a = s.Post("/login.aspx", "userName", n, "userpass", "wrong");
-            Assert.Equal("/loginForm.aspx", a.Location);
-            Assert.Contains("action=\"login.aspx\"", s.Get(a.Location).Body); // answers on this host too
+            Assert.Contains("<script>alert('用户名或密码错误，请重新输入！');</script><script>window.location.href='loginForm.aspx';</script>", a.Body);
+            Assert.Contains("action=\"login.aspx\"", s.Get("/loginForm.aspx").Body); // answers on this host too
             Assert.False(LoggedIn(s));
         }
 

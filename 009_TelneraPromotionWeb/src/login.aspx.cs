@@ -25,7 +25,7 @@ namespace Telnera.Promotion.Web
 			if(loginUser==null)
 			{
 				Response.Write("<script>alert('用户名或密码错误，请重新输入！');</script>");
-				Response.Redirect("loginForm.aspx");
+				Response.Write("<script>window.location.href='loginForm.aspx';</script>");
 				return;
 			}
 			SessionManager.AddUser(this,loginUser);
