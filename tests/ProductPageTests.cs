@@ -74,9 +74,12 @@ namespace Telnera.Tests
             // one over 1024x768 shrunk to fit, a smaller .gif saved as it is
             File.WriteAllBytes(Site.Dir + "/upimages/big.jpg", Picture(ImageFormat.Jpeg, 1300, 975));
             File.WriteAllBytes(Site.Dir + "/upimages/small.gif", Picture(ImageFormat.Gif));
+            string member = AppDomain.CurrentDomain.BaseDirectory + "/upimages/member";
             foreach (string[] c in new[] { new[] { "big.jpg", "1024x768" }, new[] { "small.gif", "300x200" } })
             {
+                int files = Directory.Exists(member) ? Directory.GetFiles(member).Length : 0;
                 string saved = ImageProcess.SaveImage(Site.Url + "/upimages/" + c[0], "member");
+                Assert.Equal(files + 1, Directory.GetFiles(member).Length); // the download itself is not left behind
                 using (Image i = Image.FromFile(AppDomain.CurrentDomain.BaseDirectory + saved.Replace('\\', '/')))
                     Assert.Equal(c[1], i.Width + "x" + i.Height);
             }

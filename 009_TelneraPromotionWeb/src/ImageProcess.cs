@@ -18,7 +18,7 @@ namespace Telnera.Promotion.Web {
         public static string SaveImage(HttpPostedFile upPhoto, string path) {
             if (upPhoto.ContentLength > 2 * 1024 * 1024)
                 throw (new Exception("文件不能大于2M"));
-            string fileExtension = upPhoto.FileName.Substring(upPhoto.FileName.LastIndexOf("."));
+            string fileExtension = Path.GetExtension(upPhoto.FileName);
 
 
             //必须为图片
@@ -82,8 +82,8 @@ namespace Telnera.Promotion.Web {
             int itemRand = ran.Next(1000, 9999);
             //服务器上所在路径
             string LocationAllPage = itemLocationPage + "\\" + itemRand.ToString() + fileExtension;
-            WebClient wc = new WebClient();
-            wc.DownloadFile(imageUri, LocationAllPage);
+            using (WebClient wc = new WebClient())
+                wc.DownloadFile(imageUri, LocationAllPage);
             //判断图片是否超过指定大小，如果超过则压缩。
             Image itemImage = Image.FromFile(LocationAllPage.Replace('\\', '/'));
 
@@ -91,11 +91,15 @@ namespace Telnera.Promotion.Web {
 
             string localtionAll = itemLocationPage + "\\" + logDate;
 
-            if (itemImage.Width >= 1024 || itemImage.Height > 768)
-                CompressImage(LocationAllPage, localtionAll, 1024, 768);
-            else
-                itemImage.Save(localtionAll.Replace('\\', '/'));
-            itemImage.Dispose();
+            try {
+                if (itemImage.Width >= 1024 || itemImage.Height > 768)
+                    CompressImage(LocationAllPage, localtionAll, 1024, 768);
+                else
+                    itemImage.Save(localtionAll.Replace('\\', '/'));
+            } finally {
+                itemImage.Dispose();
+                File.Delete(LocationAllPage);
+            }
 
             string ImageSaveFullPath = itemPageBasePath + "/" + logDate;
 
@@ -109,47 +113,45 @@ namespace Telnera.Promotion.Web {
         /// <param name="width">图片宽度</param>
         /// <param name="height">图片高度</param>
         public static void CompressImage(string source, string destination, int width, int height) {
-            Image img = Image.FromFile(source.Replace('\\', '/'));
-            int dwidth = 0;
-            int dheight = 0;
-            if ((double)img.Width / width > (double)img.Height / height) {
-                dwidth = width;
-                dheight = Convert.ToInt32(img.Height * width / img.Width);
+            using (Image img = Image.FromFile(source.Replace('\\', '/'))) {
+                int dwidth = 0;
+                int dheight = 0;
+                if ((double)img.Width / width > (double)img.Height / height) {
+                    dwidth = width;
+                    dheight = Convert.ToInt32(img.Height * width / img.Width);
 
-            } else {
-                dwidth = Convert.ToInt32(height * img.Width / img.Height);
-                dheight = height;
+                } else {
+                    dwidth = Convert.ToInt32(height * img.Width / img.Height);
+                    dheight = height;
+                }
+
+                using (Image myBitmap = new Bitmap(dwidth, dheight))
+                using (Graphics myGraphic = Graphics.FromImage(myBitmap)) {
+
+                    myGraphic.CompositingQuality = CompositingQuality.HighQuality;
+                    myGraphic.SmoothingMode = SmoothingMode.HighQuality;
+                    myGraphic.InterpolationMode = InterpolationMode.HighQualityBicubic;
+
+                    myGraphic.Clear(Color.Blue);
+
+                    myGraphic.DrawImage(img,
+                        new Rectangle(0, 0, myBitmap.Width, myBitmap.Height),
+                        new Rectangle(0, 0, img.Width, img.Height),
+                         GraphicsUnit.Pixel);
+
+                    ImageFormat format = ImageFormat.Jpeg;
+
+                    string fileType = source.Substring(source.LastIndexOf(".") + 1).ToLower();
+                    switch (fileType) {
+
+                        case "jpg": format = ImageFormat.Jpeg; break;
+                        case "gif": format = ImageFormat.Gif; break;
+                        case "png": format = ImageFormat.Png; break;
+                        case "bmp": format = ImageFormat.Bmp; break;
+                    }
+                    myBitmap.Save(destination.Replace('\\', '/'), format);
+                }
             }
-
-            Image myBitmap = new Bitmap(dwidth, dheight);
-
-            Graphics myGraphic = Graphics.FromImage(myBitmap);
-
-            myGraphic.CompositingQuality = CompositingQuality.HighQuality;
-            myGraphic.SmoothingMode = SmoothingMode.HighQuality;
-            myGraphic.InterpolationMode = InterpolationMode.HighQualityBicubic;
-
-            myGraphic.Clear(Color.Blue);
-
-            myGraphic.DrawImage(img,
-                new Rectangle(0, 0, myBitmap.Width, myBitmap.Height),
-                new Rectangle(0, 0, img.Width, img.Height),
-                 GraphicsUnit.Pixel);
-
-            ImageFormat format = ImageFormat.Jpeg;
-
-            string fileType = source.Substring(source.LastIndexOf(".") + 1).ToLower();
-            switch (fileType) {
-
-                case "jpg": format = ImageFormat.Jpeg; break;
-                case "gif": format = ImageFormat.Gif; break;
-                case "png": format = ImageFormat.Png; break;
-                case "bmp": format = ImageFormat.Bmp; break;
-            }
-            myBitmap.Save(destination.Replace('\\', '/'), format);
-            myBitmap.Dispose();
-            img.Dispose();
-            myGraphic.Dispose();
         }
         private static void CheckUploadDirectory(string directory) {
             string root = Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory + "\\upimages").TrimEnd('\\');

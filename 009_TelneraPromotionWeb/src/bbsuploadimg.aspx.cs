@@ -50,7 +50,7 @@ namespace Telnera.Promotion.Web
 				return;
 			}
 			HttpPostedFile myFile = File1.PostedFile;
-			string fileExtension = myFile.FileName.Substring(myFile.FileName.LastIndexOf("."));
+			string fileExtension = System.IO.Path.GetExtension(myFile.FileName);
 			if(fileExtension.ToLower()!=".jpg" && fileExtension.ToLower()!=".gif" && fileExtension.ToLower()!=".png" && fileExtension.ToLower()!=".bmp")
 			{
 				Response.Write("<script>alert('不是有效的图片文件,请重新选择!');</script>");
