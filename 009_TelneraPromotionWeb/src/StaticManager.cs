@@ -24,6 +24,7 @@ namespace Telnera.Promotion.Web
 
 		public static void AddStaticOnlyOnce(string url,string destination)
 		{
+			lock(m_StaticHash.SyncRoot)
 			if(!m_StaticHash.ContainsKey(url))
 			{
 				Log.Info("添加了:"+url);
@@ -50,6 +51,7 @@ namespace Telnera.Promotion.Web
 
 		public static void Add(string url,string destination)
 		{
+			lock(m_StaticHash.SyncRoot)
 			if(!m_StaticHash.ContainsKey(url))
 			{
 				Log.Info("添加了:"+url);
@@ -66,6 +68,7 @@ namespace Telnera.Promotion.Web
 		/// <param name="staticCount">2表示需要二次静态</param>
 		public static void Add(string url,string destination,int staticCount)
 		{
+			lock(m_StaticHash.SyncRoot)
 			if(!m_StaticHash.ContainsKey(url))
 			{
 				Log.Info("添加了:"+url);
@@ -133,15 +136,15 @@ namespace Telnera.Promotion.Web
 					System.Threading.Thread.Sleep(2000);
 					continue;
 				}
-				string url = System.Configuration.ConfigurationSettings.AppSettings["Domain"]+s.Source;
-				string directory = s.Destination.Substring(0,s.Destination.LastIndexOf("/"));
-				directory = BaseDirectory+directory;
-				if(!System.IO.Directory.Exists(directory))
-					System.IO.Directory.CreateDirectory(directory);
-				Log.Info("2url地址:"+url);
-				Log.Info("2存储地址:"+BaseDirectory+s.Destination);
 				try
 				{
+					string url = System.Configuration.ConfigurationSettings.AppSettings["Domain"]+s.Source;
+					string directory = s.Destination.Substring(0,s.Destination.LastIndexOf("/"));
+					directory = BaseDirectory+directory;
+					if(!System.IO.Directory.Exists(directory))
+						System.IO.Directory.CreateDirectory(directory);
+					Log.Info("2url地址:"+url);
+					Log.Info("2存储地址:"+BaseDirectory+s.Destination);
 					s.IsFinished = false;
 					m_StaticHash[s.Source] = s;
 					string destination = BaseDirectory+s.Destination;
@@ -150,9 +153,8 @@ namespace Telnera.Promotion.Web
 						m_NeedStaticQueue.Enqueue(s);
 					else
 					{
-						StreamWriter sw = new StreamWriter(destination,false, System.Text.Encoding.Default);
-						sw.Write(result);
-						sw.Close();
+						using(StreamWriter sw = new StreamWriter(destination,false, System.Text.Encoding.Default))
+							sw.Write(result);
 						s.IsFinished = true;
 						if(s.StaticCount==2)
 						{
@@ -162,8 +164,9 @@ namespace Telnera.Promotion.Web
 						m_StaticHash[s.Source] = s;
 					}
 				}
-				catch
+				catch(Exception ex)
 				{
+					Log.Info("StaticManager:"+s.Source+" "+ex.ToString());
 					m_NeedStaticQueue.Enqueue(s);
 				}
 				System.Threading.Thread.Sleep(2000);

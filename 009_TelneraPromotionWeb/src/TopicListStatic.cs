@@ -167,30 +167,38 @@ namespace Telnera.Promotion.Web
                     staticObj.HaveStart=true;
                     m_StaticHash[staticObj.Source] = staticObj;
 
-                    string url=ConfigurationSettings.AppSettings["Domain"]+staticObj.Source;
-                    string tempDir=staticObj.Destination.Substring(0,staticObj.Destination.LastIndexOf("/"));
-                    tempDir=BaseDirectory+tempDir;
-                    Log.Info("2目录为:"+tempDir);
-                    if(!Directory.Exists(tempDir))
-                        Directory.CreateDirectory(tempDir);
-                    Log.Info("2url地址:"+url);
-                    Log.Info("2存储地址:"+BaseDirectory+staticObj.Destination);
-                    // On failure the entry goes back to the tail of the queue, so the other queued
-                    // pages are tried before it is fetched again after a 10-second pause.
-                    if(HttpUtil.GetHttp(url,BaseDirectory+staticObj.Destination))
+                    try
                     {
-                        staticObj.IsAtOnceFinished=true;
-                        m_StaticHash[staticObj.Source] = staticObj;
-                    }
-                    else
-                    {
-                        m_NeedStaticQueue.Enqueue(staticObj);
+                        string url=ConfigurationSettings.AppSettings["Domain"]+staticObj.Source;
+                        string tempDir=staticObj.Destination.Substring(0,staticObj.Destination.LastIndexOf("/"));
+                        tempDir=BaseDirectory+tempDir;
+                        Log.Info("2目录为:"+tempDir);
+                        if(!Directory.Exists(tempDir))
+                            Directory.CreateDirectory(tempDir);
+                        Log.Info("2url地址:"+url);
+                        Log.Info("2存储地址:"+BaseDirectory+staticObj.Destination);
+                        // On failure the entry goes back to the tail of the queue, so the other queued
+                        // pages are tried before it is fetched again after a 10-second pause.
+                        if(HttpUtil.GetHttp(url,BaseDirectory+staticObj.Destination))
+                        {
+                            staticObj.IsAtOnceFinished=true;
+                            staticObj.IsFinished=true;
+                            m_StaticHash[staticObj.Source] = staticObj;
+                        }
+                        else
+                        {
+                            m_NeedStaticQueue.Enqueue(staticObj);
 
-                        staticObj.HaveStart=false;
-                        m_StaticHash[staticObj.Source] = staticObj;
-                        Log.Info("run2重新去取:"+staticObj.Source);
-                        Thread.Sleep(10000);
-                        continue;
+                            staticObj.HaveStart=false;
+                            m_StaticHash[staticObj.Source] = staticObj;
+                            Log.Info("run2重新去取:"+staticObj.Source);
+                            Thread.Sleep(10000);
+                            continue;
+                        }
+                    }
+                    catch(Exception ex)
+                    {
+                        Log.Info("TopicListStatic:"+staticObj.Source+" "+ex.ToString());
                     }
                     Thread.Sleep(1000);
                 }
@@ -220,23 +228,30 @@ namespace Telnera.Promotion.Web
                         // dynamic url meanwhile. It stays false if the fetch fails.
                         staticObj.IsFinished=false;
 
-                        string url=ConfigurationSettings.AppSettings["Domain"]+staticObj.Source;
-                        string tempDir=staticObj.Destination.Substring(0,staticObj.Destination.LastIndexOf("/"));
-                        tempDir=BaseDirectory+tempDir;
-                        Log.Info("目录为:"+tempDir);
-                        if(!Directory.Exists(tempDir))
-                            Directory.CreateDirectory(tempDir);
-                        Log.Info("url地址:"+url);
-                        Log.Info("存储地址:"+BaseDirectory+staticObj.Destination);
-                        if(HttpUtil.GetHttp(url,BaseDirectory+staticObj.Destination))
+                        try
                         {
-                            staticObj.LastUpdateTime=DateTime.Now;
-                            staticObj.IsFinished=true;
-                            m_StaticHash[staticObj.Source] = staticObj;
+                            string url=ConfigurationSettings.AppSettings["Domain"]+staticObj.Source;
+                            string tempDir=staticObj.Destination.Substring(0,staticObj.Destination.LastIndexOf("/"));
+                            tempDir=BaseDirectory+tempDir;
+                            Log.Info("目录为:"+tempDir);
+                            if(!Directory.Exists(tempDir))
+                                Directory.CreateDirectory(tempDir);
+                            Log.Info("url地址:"+url);
+                            Log.Info("存储地址:"+BaseDirectory+staticObj.Destination);
+                            if(HttpUtil.GetHttp(url,BaseDirectory+staticObj.Destination))
+                            {
+                                staticObj.LastUpdateTime=DateTime.Now;
+                                staticObj.IsFinished=true;
+                                m_StaticHash[staticObj.Source] = staticObj;
+                            }
+                            else
+                            {
+                                Thread.Sleep(10000);
+                            }
                         }
-                        else
+                        catch(Exception ex)
                         {
-                            Thread.Sleep(10000);
+                            Log.Info("TopicListStatic:"+staticObj.Source+" "+ex.ToString());
                         }
                     }
                     Thread.Sleep(1000);
