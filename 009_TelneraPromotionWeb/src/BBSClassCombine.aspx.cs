@@ -35,7 +35,7 @@ namespace Telnera.Promotion.Web
                     BBSClass clsFrom = BBSSecondClassManager.BBSClasses[Numeric.Parse(combineFrom)];
                     BBSClass clsTo = BBSSecondClassManager.BBSClasses[Numeric.Parse(combineTo)];
 
-                    if (clsTo != null && clsTo.Children != null && type.Trim().ToLower() == "changeparent")
+                    if (clsFrom != null && clsTo != null && clsTo.Children != null && type.Trim().ToLower() == "changeparent")
                     {
                         foreach (BBSClass element in clsTo.Children)
                         {
@@ -48,7 +48,7 @@ namespace Telnera.Promotion.Web
                         }
                     }
 
-                    if (clsTo != null && isSubNode(clsTo, clsFrom))
+                    if (clsFrom != null && clsTo != null && isSubNode(clsTo, clsFrom))
                     {
                         Response.Write("<script>window.alert('目标分类是该分类的子孙分类,不能合并');</script>");
                         Response.Write("<script>window.history.go(-1);</script>");

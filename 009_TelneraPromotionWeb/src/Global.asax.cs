@@ -43,7 +43,9 @@ namespace Telnera.Promotion.Web
  
 		protected void Session_Start(Object sender, EventArgs e)
 		{
+			Application.Lock();
 			Application["online"]=Convert.ToInt32(Application["online"])+1;
+			Application.UnLock();
 		}
 
 		protected void Application_BeginRequest(Object sender, EventArgs e)
@@ -68,7 +70,9 @@ namespace Telnera.Promotion.Web
 
 		protected void Session_End(Object sender, EventArgs e)
 		{
+			Application.Lock();
 			Application["online"]=Convert.ToInt32(Application["online"])-1;
+			Application.UnLock();
 		}
 
 		protected void Application_End(Object sender, EventArgs e)
