@@ -68,6 +68,9 @@ namespace Telnera.Tests
             Assert.Equal(title + "c", Db.Scalar("select b.keyword from topickeyword k join bbskeyword b on b.id=k.keywordID where k.topicID=@p0", id));
             BBSTopicManager.UpdateTopicTime(id, "2001-02-03 04:05:06");
             Assert.Equal(2001, Convert.ToDateTime(BBSTopicManager.GetTopicByID(id)["inserttime"]).Year);
+            for (int i = 0; i < 10; i++) BBSTopicManager.UpdateTopicTime(NewTopic(title + i, cls, ""), "2001-01-01");
+            int newest = NewTopic(title + "new", cls, "");
+            Assert.True(Has(BBSTopicManager.GetLatestTopic(), newest));
 
             NewPost(id, "p");
             BBSTopicManager.DeleteTopic(id);
@@ -89,6 +92,7 @@ namespace Telnera.Tests
             DataRowCollection last = BBSTopicManager.GetTopicByClassID(cls, 2, 2, ref pages, ref count);
             Assert.Equal(first, Convert.ToInt32(last[0]["id"]));
             Assert.Empty(BBSTopicManager.GetTopicByClassID(cls, 3, 2, ref pages, ref count));
+            Assert.Equal(new[] { first }, Ids(BBSTopicManager.GetTopicsByPage(cls, 2, 2)));
             Assert.Empty(BBSTopicManager.GetTopicByClassID(-cls, 1, 2, ref pages, ref count));
             Assert.Equal(new[] { 0, 0 }, new[] { pages, count });
             Db.Exec("update bbstopic set replyNum=51 where id=@p0", first);
@@ -202,6 +206,24 @@ namespace Telnera.Tests
             BBSSecondClassManager.Combine(c, a);
             Assert.Equal(a, Convert.ToInt32(Db.Scalar("select parentID from bbsthirdclass where className=@p0", n + "third")));
             Assert.True(BBSSecondClassManager.DeleteClass(BBSSecondClassManager.NewBBSClass(new BBSClass { Parent = ra, Name = n })));
+        }
+
+        [Fact]
+        public void FirstLevelOfAnEmptyClassTable()
+        {
+            Db.Exec("rename table bbssecondclass to bbssecondclass_kept");
+            Db.Exec("create table bbssecondclass like bbssecondclass_kept");
+            try
+            {
+                BBSSecondClassManager.DeleteClass(-1);   // reloads the class list
+                Assert.Empty(BBSSecondClassManager.GetFirstLevel());
+            }
+            finally
+            {
+                Db.Exec("drop table bbssecondclass");
+                Db.Exec("rename table bbssecondclass_kept to bbssecondclass");
+                BBSSecondClassManager.DeleteClass(-1);
+            }
         }
 
         [Fact]

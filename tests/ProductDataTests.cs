@@ -69,7 +69,15 @@ namespace Telnera.Tests
             p.Money = 0;
             ProductManager.UpdateProduct(p, Writer);
             Assert.Equal(19.99, Convert.ToDouble(ProductManager.GetProductDRByID(b)["money"]));
+            p.Description = new string('d', 1500);
+            ProductManager.UpdateProduct(p, Writer);
+            Assert.Equal(1500, ProductManager.GetProductDRByID(b)["description"].ToString().Length);
             DataRow path = ProductClassMemory.GetClassDRByClassID(Id(kid));
+            for (int i = 0; i < 20; i++)   // requests missing the same class at once
+            {
+                ProductClassManager.Refresh();
+                System.Threading.Tasks.Parallel.For(0, 4, j => ProductClassMemory.GetClassDRByClassID(Id(kid)));
+            }
             Assert.Equal(new object[] { Id(root), Id(kid), DBNull.Value }, new[] { path["class1"], path["class2"], path["class3"] });
             ProductManager.DeleteProductByID(a);
             Assert.Null(ProductManager.GetProductByID(a));
@@ -103,7 +111,9 @@ namespace Telnera.Tests
             var g = NewClass(Id(c), "g");
             int p = NewProduct(g, Db.Unique("T"));
             int pages = 0, count = 0;
+            Assert.Equal(Id(r1), Convert.ToInt32(ProductClassMemory.GetClassDRByClassID(Id(g))["class1"]));
             ProductClassManager.ClassTreeCombine(Id(c), Id(r2));
+            Assert.Equal(Id(r2), Convert.ToInt32(ProductClassMemory.GetClassDRByClassID(Id(g))["class1"]));
             Assert.Equal(Id(r2), Id(ProductClassManager.ProductClasses[c.ID].Parent));
             Assert.Equal(3, ProductClassManager.ProductClasses[g.ID].Level);
             ProductManager.GetProductByPage(1, Id(r2), 1, 10, ref pages, ref count);

@@ -52,10 +52,9 @@ namespace Telnera.Promotion.DataManager
             DataSet ds = DataAccessFactory.GetDataAccess().ExecuteDataSet(sqlStr, CommandType.Text, null);
             m_dt = ds.Tables[0];
             m_drc = m_dt.Rows;
-            BBSClassCollection pcc = null;
+            BBSClassCollection pcc = new BBSClassCollection();
             if (m_drc.Count > 0)
             {
-                pcc = new BBSClassCollection();
                 BBSClass pc;
                 object o;
                 foreach (DataRow dr in m_drc)

@@ -42,7 +42,7 @@ namespace Telnera.Promotion.DataManager {
 			string sql = "select id,title from bbsTopic";
 			DataSet ds = DataAccessFactory.GetDataAccess().ExecuteDataSet(sql, CommandType.Text, null);
 			foreach (DataRow dr in ds.Tables[0].Rows)
-				m_ht[dr["title"]] = 1;
+				lock (m_ht.SyncRoot) m_ht[dr["title"]] = 1;
 		}
 
 		public static bool haveExistTitle(string title)
@@ -53,9 +53,6 @@ namespace Telnera.Promotion.DataManager {
 
 		public static int NewTopic(BBSTopic topic)
 		{
-			// The title is recorded before the insert runs, so it counts as existing even if the
-			// stored procedure then fails.
-			m_ht[topic.Title] = 1;
 			SqlConnection myConnection =new SqlConnection(DataAccessFactory.GetDataAccess().ConnectionString);
 			SqlCommand myCommand = new SqlCommand();
 			myCommand.Connection = myConnection;
@@ -80,8 +77,10 @@ namespace Telnera.Promotion.DataManager {
 			myCommand.Parameters.Add("@zipcode", SqlDbType.Int );
 			myCommand.Parameters["@zipcode"].Value = topic.Zipcode;
 			// The first column of the first row from sp_NewTopic is returned as the new topic's
-			// id.
-			return Convert.ToInt32(DataAccessFactory.GetDataAccess().ExecuteScalar(myCommand));
+			// id; the title counts as existing once the insert has run.
+			int id = Convert.ToInt32(DataAccessFactory.GetDataAccess().ExecuteScalar(myCommand));
+			lock (m_ht.SyncRoot) m_ht[topic.Title] = 1;
+			return id;
 		}
 
 
@@ -100,7 +99,7 @@ namespace Telnera.Promotion.DataManager {
 			{
 				// Reading a topic also records its title in m_ht. Null is returned when no row has
 				// that id.
-				m_ht[ds2.Tables[0].Rows[0]["title"].ToString()] = 1;
+				lock (m_ht.SyncRoot) m_ht[ds2.Tables[0].Rows[0]["title"].ToString()] = 1;
 				return ds2.Tables[0].Rows[0];
 			}
 			return null;
@@ -122,9 +121,8 @@ namespace Telnera.Promotion.DataManager {
 
 		public static DataRowCollection GetTopicsByPage(int classID, int currentPage, int pageSize)
 		{
-			string sql = "select * from bbstopic";
-			DataSet ds = DataAccessFactory.GetDataAccess().ExecuteDataSet(sql, CommandType.Text, null);                                                                
-			return ds.Tables[0].Rows; 
+			int pages = 0, count = 0;
+			return GetTopicByClassID(classID, currentPage, pageSize, ref pages, ref count);
 		}
 
 		public static void DeleteTopic(int topicID)
@@ -141,7 +139,7 @@ namespace Telnera.Promotion.DataManager {
 		}
 		public static void UpdateTopic(BBSTopic topic)
 		{
-			m_ht[topic.Title] = 1;
+			lock (m_ht.SyncRoot) m_ht[topic.Title] = 1;
 			SqlConnection myConnection =new SqlConnection(DataAccessFactory.GetDataAccess().ConnectionString);
 			SqlCommand myCommand = new SqlCommand();
 			myCommand.Connection = myConnection;
@@ -235,8 +233,8 @@ namespace Telnera.Promotion.DataManager {
 
 		public static DataRowCollection GetLatestTopic()
 		{		
-			// Oldest ten first, since the order is ascending by inserttime.
-			string sql = "select top 10 * from bbsTopic order by inserttime";    
+			// The ten newest topics, newest first.
+			string sql = "select top 10 * from bbsTopic order by inserttime desc";    
 			DataSet ds = DataAccessFactory.GetDataAccess().ExecuteDataSet(sql, CommandType.Text, null);
 			return ds.Tables[0].Rows;
 		}
@@ -288,22 +286,22 @@ namespace Telnera.Promotion.DataManager {
 				int chanceRefresh = ran.Next(20);
 				if (chanceRefresh==1) {
 					DataRowCollection newDRC = GetRelateTopic2(keyword1, keyword2, keyword3);
-					m_relateTopicHash[theKey] = newDRC;
+					lock (m_relateTopicHash.SyncRoot) m_relateTopicHash[theKey] = newDRC;
 				}
 			}
 			else {
 				DataRowCollection myDRC = GetRelateTopic2(keyword1, keyword2, keyword3);
-				m_relateTopicHash[theKey] = myDRC;
+				lock (m_relateTopicHash.SyncRoot) m_relateTopicHash[theKey] = myDRC;
 			}
 			// The cached collection is shared by all callers, so the list built below copies
 			// references into a new ArrayList instead of altering the cache.
 			DataRowCollection theTopic = (DataRowCollection)m_relateTopicHash[theKey];
 
 			ArrayList myList = new ArrayList();
-			// A row is skipped when its id text appears anywhere inside idstr, as a substring. So
-			// id 5 is skipped when idstr holds "15". A null idstr keeps every row.
+			// A row is skipped when its id is one of the comma-separated ids in idstr, so id 5 is
+			// not skipped when idstr holds "15". A null idstr keeps every row.
 			foreach (DataRow theRow in theTopic)
-				if (idstr==null || idstr.IndexOf(Convert.ToString(theRow["id"]))==-1)
+				if (idstr==null || ("," + idstr + ",").IndexOf("," + Convert.ToString(theRow["id"]) + ",")==-1)
 					myList.Add(theRow);
 			return myList;
 		}
@@ -318,7 +316,7 @@ namespace Telnera.Promotion.DataManager {
 
 			ArrayList myList = new ArrayList();
 			foreach (DataRow theRow in theTopic)
-				if (idstr==null || idstr.IndexOf(Convert.ToString(theRow["id"]))==-1)
+				if (idstr==null || ("," + idstr + ",").IndexOf("," + Convert.ToString(theRow["id"]) + ",")==-1)
 					myList.Add(theRow);
 			return myList;
 		}
@@ -555,20 +553,20 @@ namespace Telnera.Promotion.DataManager {
 					MemoryDataRowCollection newMemoryDRC = new MemoryDataRowCollection();
 					newMemoryDRC.DRC = GetRelateImageTopic2(keyword1, keyword2, keyword3);
 					newMemoryDRC.UpdateTime = DateTime.Now;
-					m_GetRelateImageTopicHash[theKey] = newMemoryDRC;
+					lock (m_GetRelateImageTopicHash.SyncRoot) m_GetRelateImageTopicHash[theKey] = newMemoryDRC;
 				}
 			}
 			else {
 				MemoryDataRowCollection newMemoryDRC = new MemoryDataRowCollection();
 				newMemoryDRC.DRC = GetRelateImageTopic2(keyword1, keyword2, keyword3);
 				newMemoryDRC.UpdateTime = DateTime.Now;
-				m_GetRelateImageTopicHash[theKey] = newMemoryDRC;
+				lock (m_GetRelateImageTopicHash.SyncRoot) m_GetRelateImageTopicHash[theKey] = newMemoryDRC;
 			}
 			MemoryDataRowCollection DRC = (MemoryDataRowCollection)m_GetRelateImageTopicHash[theKey];
 			DataRowCollection theTopic = DRC.DRC;
 			ArrayList myList = new ArrayList();
 			foreach (DataRow theRow in theTopic)
-				if (idstr==null || idstr.IndexOf(Convert.ToString(theRow["id"]))==-1)
+				if (idstr==null || ("," + idstr + ",").IndexOf("," + Convert.ToString(theRow["id"]) + ",")==-1)
 					myList.Add(theRow);
 			return myList;
 		}
@@ -582,7 +580,7 @@ namespace Telnera.Promotion.DataManager {
 			DataRowCollection theTopic = GetRelateImageTopic2(keyword1, keyword2, keyword3);
 			ArrayList myList = new ArrayList();
 			foreach (DataRow theRow in theTopic)
-				if (idstr==null || idstr.IndexOf(Convert.ToString(theRow["id"]))==-1)
+				if (idstr==null || ("," + idstr + ",").IndexOf("," + Convert.ToString(theRow["id"]) + ",")==-1)
 					myList.Add(theRow);
 			return myList;
 		}

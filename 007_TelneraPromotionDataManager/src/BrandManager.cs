@@ -32,7 +32,7 @@ namespace Telnera.Promotion.DataManager
 		/// </summary>
 		private static void Refresh()
 		{
-			m_BC=new BrandCollection();
+			BrandCollection bc=new BrandCollection();
 			string sql="select * from brandName";
 			DataSet ds=DataAccessFactory.GetDataAccess().ExecuteDataSet(sql,CommandType.Text,null);
 			Brand brand;
@@ -41,8 +41,9 @@ namespace Telnera.Promotion.DataManager
 				brand=new Brand();
 				brand.ID=Convert.ToInt32(dr["id"]);
 				brand.Name=dr["name"].ToString();
-				m_BC[brand.ID]=brand;
+				bc[brand.ID]=brand;
 			}
+			m_BC=bc;
 		}
 
 		public static DataRowCollection GetBrandByClassID(int classID)

@@ -12,16 +12,20 @@ namespace Telnera.Promotion.DataManager
 	public class ProductClassMemory
 	{
 		/// <summary>
-		/// Maps a class id to its row index in m_DT; the table only grows, so indexes stay valid.
+		/// Maps a class id to its row index in m_DT; the table only grows until the class tree is
+		/// reloaded, when both start again, so indexes stay valid.
 		/// </summary>
 		private static Hashtable m_ClassIDHash = Hashtable.Synchronized(new Hashtable());
 		private static DataTable m_DT;
+		private static ProductClassCollection m_Classes;
 
 		///	<summary>初始化内存表</summary>
 		private static void Init()
 		{
-			if(m_DT == null)
+			if(m_DT == null || m_Classes != ProductClassManager.ProductClasses)
 			{
+				m_ClassIDHash.Clear();
+				m_Classes = ProductClassManager.ProductClasses;
 				m_DT = new DataTable("classMemory");
 				DataColumn dc = new DataColumn();
 				dc.DataType = System.Type.GetType("System.Int32");
@@ -55,8 +59,9 @@ namespace Telnera.Promotion.DataManager
 		///	<param name="classID">分类</param>
 		public static DataRow GetClassDRByClassID(int classID)
 		{
-			// A cached row is returned even if the class tree has changed since it was built.
-			if(m_ClassIDHash.ContainsKey(classID))
+			// A cached row is returned only while the class tree it was built from is current.
+			lock(m_ClassIDHash.SyncRoot)
+			if(m_Classes == ProductClassManager.ProductClasses && m_ClassIDHash.ContainsKey(classID))
 				return m_DT.Rows[Convert.ToInt32(m_ClassIDHash[classID])];
 			else
 			{
@@ -70,8 +75,6 @@ namespace Telnera.Promotion.DataManager
 				// of "1,7,23" gives class1=1, class2=7, class3=23 and leaves the rest null. More
 				// than five parts do not fit the table.
 				m_DT.Rows.Add((object[])sids);
-				// Check and add are separate steps, so two threads missing the same id can both
-				// reach this Add.
 				m_ClassIDHash.Add(classID,m_DT.Rows.Count-1);
 				return m_DT.Rows[m_DT.Rows.Count-1];
 			}

@@ -55,7 +55,7 @@ namespace Telnera.Promotion.DataManager {
 			// The connection is only carried on the command; opening and closing it is left to
 			// ExecuteDataSet.
 			DataSet ds = DataAccessFactory.GetDataAccess().ExecuteDataSet(command);
-			return ds.Tables[0].Rows[0];
+			return ds.Tables[0].Rows.Count > 0 ? ds.Tables[0].Rows[0] : null;
 		}
 
 		/// <summary>

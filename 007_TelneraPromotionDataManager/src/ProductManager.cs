@@ -119,7 +119,7 @@ static DataTable m_DT;
 			}
 			
 			// An empty list is cached too, so a search with no matches is not run again.
-			m_RelateProductHash[key] = list;
+			lock(m_RelateProductHash.SyncRoot) m_RelateProductHash[key] = list;
 			return list;
 		}
 
@@ -294,7 +294,7 @@ static DataTable m_DT;
 			command.Parameters["@classID"].Value = Convert.ToInt32(product.Class.ID.Value);
 			command.Parameters.Add("@brandID", System.Data.SqlDbType.Int);
 			command.Parameters["@brandID"].Value = product.BrandID;
-			command.Parameters.Add("@description", System.Data.SqlDbType.VarChar,1000);
+			command.Parameters.Add("@description", System.Data.SqlDbType.VarChar,8000);
 			command.Parameters["@description"].Value = product.Description;
 			command.Parameters.Add("@userID", System.Data.SqlDbType.Int);
 			command.Parameters["@userID"].Value = user.UserID;

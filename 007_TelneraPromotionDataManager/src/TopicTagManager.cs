@@ -27,9 +27,10 @@ namespace Telnera.Promotion.DataManager
 			//缓
 			if(m_GetTopTopicTagMDRC==null ||System.DateTime.Now.Subtract(m_GetTopTopicTagMDRC.UpdateTime) >m_GetTopTopicTagTS)
 			{
-				m_GetTopTopicTagMDRC=new MemoryDataRowCollection();
-				m_GetTopTopicTagMDRC.DRC=GetTopTopicTag2();
-				m_GetTopTopicTagMDRC.UpdateTime=System.DateTime.Now;
+				MemoryDataRowCollection MDRC_temp=new MemoryDataRowCollection();
+				MDRC_temp.DRC=GetTopTopicTag2();
+				MDRC_temp.UpdateTime=System.DateTime.Now;
+				m_GetTopTopicTagMDRC=MDRC_temp;
 			}
 			return m_GetTopTopicTagMDRC.DRC;
 		}
@@ -87,7 +88,7 @@ namespace Telnera.Promotion.DataManager
 			DataAccessFactory.GetDataAccess().ExecuteNonQuery(sql,CommandType.Text,parameters);
 
 			if(m_TagHash.ContainsKey(id))
-				m_TagHash[id] = newName == null ? string.Empty : newName;
+				lock(m_TagHash.SyncRoot) m_TagHash[id] = newName == null ? string.Empty : newName;
 		}
 
 		/// <summary>
@@ -100,7 +101,7 @@ namespace Telnera.Promotion.DataManager
 				if(!bHaveInitialize)
 				{
 					foreach(DataRow dr in TopicTagManager.GetAllTopicTag())
-						m_TagHash[  System.Convert.ToInt32(dr["id"]) ] = dr["keyword"].ToString();
+						lock(m_TagHash.SyncRoot) m_TagHash[  System.Convert.ToInt32(dr["id"]) ] = dr["keyword"].ToString();
 					bHaveInitialize = true;
 				}
 				return m_TagHash;
@@ -130,7 +131,7 @@ namespace Telnera.Promotion.DataManager
 			DataAccessFactory.GetDataAccess().ExecuteNonQuery(sql,CommandType.Text,null);
 
 			if(m_TagHash.ContainsKey(id))
-				m_TagHash.Remove(id);
+				lock(m_TagHash.SyncRoot) m_TagHash.Remove(id);
 		}
 
 
@@ -154,7 +155,7 @@ namespace Telnera.Promotion.DataManager
 					MemoryDataRowCollection MDRC_temp=new MemoryDataRowCollection();
 					MDRC_temp.DRC=GetTopicTagByClassID2(classID,count);
 					MDRC_temp.UpdateTime=System.DateTime.Now;
-					m_GetTopicTagByClassIDHash[key]=MDRC_temp;
+					lock(m_GetTopicTagByClassIDHash.SyncRoot) m_GetTopicTagByClassIDHash[key]=MDRC_temp;
 				}
 				return ((MemoryDataRowCollection)m_GetTopicTagByClassIDHash[key]).DRC;
 			}
@@ -163,7 +164,7 @@ namespace Telnera.Promotion.DataManager
 				MemoryDataRowCollection MDRC_temp=new MemoryDataRowCollection();
 				MDRC_temp.DRC=GetTopicTagByClassID2(classID,count);
 				MDRC_temp.UpdateTime=System.DateTime.Now;
-				m_GetTopicTagByClassIDHash[key]=MDRC_temp;
+				lock(m_GetTopicTagByClassIDHash.SyncRoot) m_GetTopicTagByClassIDHash[key]=MDRC_temp;
 				return MDRC_temp.DRC;
 			}
 		}
@@ -190,7 +191,7 @@ namespace Telnera.Promotion.DataManager
 			DataAccessFactory.GetDataAccess().ExecuteNonQuery(sql,CommandType.Text,null);
 
 			if(m_TagHash.ContainsKey(combineFrom))
-				m_TagHash.Remove(combineFrom);
+				lock(m_TagHash.SyncRoot) m_TagHash.Remove(combineFrom);
 		}
 
 		/// <summary>
@@ -206,8 +207,10 @@ namespace Telnera.Promotion.DataManager
 			{
 				string sql = "select * from bbskeyword where id="+id;
 				DataSet ds = DataAccessFactory.GetDataAccess().ExecuteDataSet(sql,CommandType.Text,null);
+				if(ds.Tables[0].Rows.Count == 0)
+					return null;
 				DataRow dr = ds.Tables[0].Rows[0];
-				m_TagHash[id] = dr["keyword"].ToString();
+				lock(m_TagHash.SyncRoot) m_TagHash[id] = dr["keyword"].ToString();
 				return dr["keyword"].ToString();
 			}
 		}
