@@ -70,7 +70,7 @@ namespace Telnera.Tests
         [Fact]
         public void HtmlForOutput()
         {
-            Assert.Equal("&lt;a&gt;&nbsp;&acute;b&acute;&nbsp;&quot;c&quot;\r<br />d",
+            Assert.Equal("&lt;a&gt;&nbsp;&#39;b&#39;&nbsp;&quot;c&quot;\r<br />d",
                 HtmlProcess.GetHtml("<a> 'b'\t\"c\"\r\nd"));
             Assert.Equal("", HtmlProcess.GetHtml(null));
         }

@@ -25,7 +25,7 @@ namespace Telnera.Com.Common
                 str = str.Replace(Convert.ToChar(32).ToString(), "&nbsp;");
                 str = str.Replace(Convert.ToChar(9).ToString(), "&nbsp;");
                 str = str.Replace(Convert.ToChar(34).ToString(), "&quot;");
-                str = str.Replace(Convert.ToChar(39).ToString(), "&acute;");
+                str = str.Replace(Convert.ToChar(39).ToString(), "&#39;");
                 // This runs after the < and > replacements so the added <br /> stays markup.
                 // Carriage returns are left unchanged.
                 str = str.Replace(Convert.ToChar(10).ToString(), "<br />");
