@@ -17,9 +17,8 @@ namespace Telnera.Com.Net
             try
             {
                 WebClient webClient = new WebClient();
-                // Decoding uses Encoding.Default, the machine's ANSI code page, not the charset
-                // the server declares, so non-ASCII pages can come back garbled.
-                using (StreamReader sr = new StreamReader( webClient.OpenRead(surl),System.Text.Encoding.Default))
+                // Pages are decoded as UTF-8, whatever the machine's ANSI code page.
+                using (StreamReader sr = new StreamReader( webClient.OpenRead(surl),System.Text.Encoding.UTF8))
                 {
                     string Str = sr.ReadToEnd();
                     return Str;
