@@ -183,8 +183,14 @@ namespace Telnera.Com.DataAccess
             {
                 throw new Exception(ex.Message);
             }
-            // There is no finally here because closing the connection would make the returned
-            // reader unusable.
+            finally
+            {
+                // Only a failed call closes the connection here: the returned reader still needs it.
+                if (dataReader == null)
+                {
+                    command.Connection.Close();
+                }
+            }
             return dataReader;
         }
 
