@@ -227,10 +227,10 @@ namespace Telnera.Promotion.Entity
                     return 0;
                 else
                 {
-                    int ChildLevel= 1;
+                    int ChildLevel= 0;
                     foreach ( ProductClass child in Children)
                     {
-                        if( child.ChildLevel<ChildLevel)	ChildLevel=0;
+                        if( child.ChildLevel>ChildLevel)	ChildLevel=child.ChildLevel;
                     }
                     return ChildLevel+1;
                 }
