@@ -139,7 +139,6 @@ namespace Telnera.Promotion.DataManager {
 		}
 		public static void UpdateTopic(BBSTopic topic)
 		{
-			lock (m_ht.SyncRoot) m_ht[topic.Title] = 1;
 			SqlConnection myConnection =new SqlConnection(DataAccessFactory.GetDataAccess().ConnectionString);
 			SqlCommand myCommand = new SqlCommand();
 			myCommand.Connection = myConnection;
@@ -158,6 +157,7 @@ namespace Telnera.Promotion.DataManager {
 			myCommand.Parameters.Add("@keyword", SqlDbType.NVarChar, 100 );
 			myCommand.Parameters["@keyword"].Value = topic.Keyword;
 			DataAccessFactory.GetDataAccess().ExecuteNonQuery(myCommand);
+			lock (m_ht.SyncRoot) m_ht[topic.Title] = 1;
 		}
 
 		public static void UpdateClickNum(int topicID)
