@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # services.sh start|stop: MariaDB in a folder of its own, loaded with the project's schema
-# (007_TelneraPromotionDataManager/sql/*.sql), and the SQL Server stand-in (stubs/SqlServer) in front of it.
+# (Telnera.Promotion.DataManager/sql/*.sql), and the SQL Server stand-in (stubs/SqlServer) in front of it.
 # Also the mail server that sendPassword.aspx names: an /etc/hosts line points smtp.shop.example at this
 # machine, where Debian's aiosmtpd keeps each mail it receives in the Maildir .run/mail.
 # Settings (environment): RUN_DIR, DB_PORT, TDS_PORT.
@@ -22,7 +22,7 @@ start)
     mariadb -S "$SOCK" -uroot -e "create database if not exists telnera character set utf8mb4;
       create user if not exists 'telnera'@'127.0.0.1' identified by 'telnera';
       grant all on telnera.* to 'telnera'@'127.0.0.1';"
-    for f in "$ROOT"/007_TelneraPromotionDataManager/sql/*.sql; do
+    for f in "$ROOT"/Telnera.Promotion.DataManager/sql/*.sql; do
       [ -f "$f" ] && mariadb -S "$SOCK" -uroot telnera < "$f"
     done
   fi
