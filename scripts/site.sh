@@ -1,12 +1,12 @@
 #!/usr/bin/env bash
-# site.sh start|stop: the site (009_TelneraPromotionWeb/src, built into src/bin) under fastcgi-mono-server4
+# site.sh start|stop: the site (Telnera.Promotion.Web/src, built into src/bin) under fastcgi-mono-server4
 # behind nginx on 127.0.0.1:SITE_PORT. Settings (environment): RUN_DIR, SITE_PORT, FCGI_PORT.
 set -e
 ROOT=$(cd "$(dirname "$0")/.." && pwd)
 RUN_DIR=${RUN_DIR:-$ROOT/.run}
 SITE_PORT=${SITE_PORT:-8080}
 FCGI_PORT=${FCGI_PORT:-9000}
-SITE=$ROOT/009_TelneraPromotionWeb/src
+SITE=$ROOT/Telnera.Promotion.Web/src
 URL=http://127.0.0.1:$SITE_PORT
 mkdir -p "$RUN_DIR/nginx"
 case "$1" in

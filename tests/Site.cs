@@ -14,8 +14,8 @@ namespace Telnera.Tests
     public class Site
     {
         public static readonly string Url = Environment.GetEnvironmentVariable("SITE_URL") ?? "http://127.0.0.1:8080";
-        /// <summary>The site root on disk (009_TelneraPromotionWeb/src).</summary>
-        public static readonly string Dir = Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory + "/../../../../009_TelneraPromotionWeb/src");
+        /// <summary>The site root on disk (Telnera.Promotion.Web/src).</summary>
+        public static readonly string Dir = Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory + "/../../../../Telnera.Promotion.Web/src");
         readonly CookieContainer cookies = new CookieContainer();
 
         public class Answer
