@@ -20,8 +20,7 @@ namespace Telnera.Com.Net
                 // Pages are decoded as UTF-8, whatever the machine's ANSI code page.
                 using (StreamReader sr = new StreamReader( webClient.OpenRead(surl),System.Text.Encoding.UTF8))
                 {
-                    string Str = sr.ReadToEnd();
-                    return Str;
+                    return sr.ReadToEnd();
                 }
             }
             catch (Exception ex)
