@@ -15,7 +15,7 @@ namespace Telnera.Com.Common
         {
             // Convert.ToInt32 rounds to the nearest integer, so one is subtracted when it rounded
             // up. For example, 2.7 gives 2 and -1.5 gives -2.
-            if ((decimal)Convert.ToInt32(d) > d)
+            if (Convert.ToInt32(d) > d)
                 return Convert.ToInt32(d) - 1;
             else
                 return Convert.ToInt32(d);

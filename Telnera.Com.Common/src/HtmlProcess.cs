@@ -41,8 +41,7 @@ namespace Telnera.Com.Common
 
         public static string CutScript(string str)
         {
-            string newStr = scriptReg.Replace(str, "");
-            return newStr;
+            return scriptReg.Replace(str, "");
         }
     }
 }

@@ -18,9 +18,9 @@ namespace Telnera.Com.Common
             str = str.Trim().ToLower();
             for (int i = 0; i < str.Length; i++)
             {
-                char digit = str[i];
-                if ((digit < 'a' || digit > 'z') &&  //不为小写字母
-                    (digit < '0' || digit > '9'))    //不为数字
+                char ch = str[i];
+                if ((ch < 'a' || ch > 'z') &&  //不为小写字母
+                    (ch < '0' || ch > '9'))    //不为数字
                     return false;
             }
             return true;
