@@ -31,7 +31,7 @@ namespace Telnera.Promotion.Web
 			productInfo.Title=title;
 			productInfo.URL=url;
 			productInfo.Writer=SessionManager.GetUser(this);
-			int ID=ProductInfoManager.NewProductInfo(productInfo);
+			ProductInfoManager.NewProductInfo(productInfo);
 			Response.Redirect("/product.aspx?pid="+productID.ToString());
 		}
 

@@ -39,7 +39,7 @@ namespace Telnera.Promotion.Web
 			msg.Title=title;
 			msg.Content=content;
 			msg.FromUser=SessionManager.GetUser(this);
-			int ID=MessageManager.NewMessage(msg);
+			MessageManager.NewMessage(msg);
 			Response.Redirect("sendBox.aspx");
 		}
 

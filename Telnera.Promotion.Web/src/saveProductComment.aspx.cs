@@ -81,7 +81,7 @@ namespace Telnera.Promotion.Web
 				else//新建
 				{
 					reply.Writer=SessionManager.GetUser(this);
-					int replyID1=ProductCommentManager.NewProductCommentReply(reply,accountName);
+					ProductCommentManager.NewProductCommentReply(reply,accountName);
 					//跳转页面
 					Response.Redirect("/comment.aspx?commentID="+parentID.ToString());
 				}

@@ -42,7 +42,7 @@ namespace Telnera.Promotion.Web
 				newProductImage.ParentID=parentID;
 				newProductImage.Memo=memo;
 				newProductImage.Writer=SessionManager.GetUser(this);
-				int PostID=ProductImageManager.NewProductImage(newProductImage);
+				ProductImageManager.NewProductImage(newProductImage);
 				//跳转页面
                 Response.Redirect("/productImage.aspx?imageID=" + parentID.ToString());
 			}
