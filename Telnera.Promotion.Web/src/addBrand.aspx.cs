@@ -29,19 +29,19 @@ namespace Telnera.Promotion.Web
 				brand.Sequence = sequence;
 				brand.Memo = memo;
 
-                string[] brandname = className.Split(',');
-                bool flag=false;
-                foreach (string brandn in brandname)
+                string[] brandNames = className.Split(',');
+                bool added=false;
+                foreach (string name in brandNames)
                 {
-                    if (brandn.Trim() != "")
+                    if (name.Trim() != "")
                     {
-                        brand.Name = brandn;
+                        brand.Name = name;
                         if (BrandManager.NewBrand(brand))
-                            flag = true;
+                            added = true;
                     }
                 }
              
-				if (flag)
+				if (added)
 					Response.Write("<script>alert('添加成功');</script>");	
 				else
                     Response.Write("<script>alert('该分类下已经存在同名的品牌,添加失败');</script>");	

@@ -20,16 +20,16 @@ namespace Telnera.Promotion.Web
 			{
 				int brandClassID = Convert.ToInt32(Request["brandclassID"]);
 				string brandClassName = Request["brandclassname"];
-                string[] bc = brandClassName.Split(',');
-                bool flag = false;
-                foreach (string b in bc)
+                string[] classNames = brandClassName.Split(',');
+                bool added = false;
+                foreach (string name in classNames)
                 {
-                    if (b.Trim() != "")
-                        if (BrandClassManager.NewChildBrandClass(brandClassID, b))
-                            flag = true;
+                    if (name.Trim() != "")
+                        if (BrandClassManager.NewChildBrandClass(brandClassID, name))
+                            added = true;
                 }
 
-                if (flag)
+                if (added)
                     Response.Write("<script>alert('添加成功');</script>");
                 else
                     Response.Write("<script>alert('已存在同名的分类，添加失败');</script>");

@@ -22,7 +22,7 @@ namespace Telnera.Promotion.Web
 				int parentID = Convert.ToInt32(Request["parentID"]);
 				string brandIDS = Request["brandIDS"];
                 string[] brandIDSList = brandIDS.Split(',');
-                bool flag = false;
+                bool added = false;
                 foreach (string bid in brandIDSList)
                 {
                     if (bid.Trim() != "")
@@ -31,10 +31,10 @@ namespace Telnera.Promotion.Web
                         probrand.Brand = BrandManager.Brands[Convert.ToInt32(bid)];
                         probrand.Class = ProductClassManager.ProductClasses[Numeric.Parse(parentID)];
                         if (ProductBrandManager.NewProductBrand(probrand))
-                            flag = true;
+                            added = true;
                     }
                 }
-                if (flag)
+                if (added)
                     Response.Write("<script>alert('添加成功');</script>");
                 else
                     Response.Write("<script>alert('该分类下已经存在同名的品牌,添加失败');</script>");	

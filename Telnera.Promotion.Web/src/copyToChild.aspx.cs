@@ -31,13 +31,13 @@ namespace Telnera.Promotion.Web
                 }
                 else
                 {
-                    bool flag = false;
+                    bool copied = false;
                     foreach (DataRow theRow in childClass)
                     {
                         if (BrandManager.CreateRelation(brandID, Convert.ToInt32(theRow["id"])))
-                            flag = true;
+                            copied = true;
                     }
-                    if (flag)
+                    if (copied)
                         Response.Write("<script>alert('复制成功');</script>");
                     else
                         Response.Write("<script>alert('所有的子分类都存在该品牌，复制失败');</script>");				

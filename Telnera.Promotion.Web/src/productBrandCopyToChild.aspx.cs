@@ -20,7 +20,7 @@ namespace Telnera.Promotion.Web
 
                 ProductClassCollection childClass = ProductClassManager.ProductClasses[Numeric.Parse(classID)].Children;
                 DataRowCollection  brands= ProductBrandManager.GetBrandByClassID(classID);
-                bool flag = false;
+                bool copied = false;
                 if (childClass != null && brands != null)
                 {
                     foreach (DataRow theRow in brands)
@@ -31,11 +31,11 @@ namespace Telnera.Promotion.Web
                             aBrand.Brand = BrandManager.Brands[Convert.ToInt32(theRow["brandID"])];
                             aBrand.Class = theChild;
                             if (ProductBrandManager.NewProductBrand(aBrand))
-                                flag = true;
+                                copied = true;
                         }
                     }
                 }
-                if (flag)
+                if (copied)
                     Response.Write("<script>alert('复制成功');</script>");
                 else
                     Response.Write("<script>alert('复制失败，没有下级分类，没有品牌，或者所有品牌在所有下级分类都已经存在');</script>");
