@@ -53,11 +53,11 @@ namespace Telnera.Promotion.Web
 					//多条记录
 					string [] tagsStr = tagStr.Split((' '));
 					//每条记录
-					foreach (string s in tagsStr)
+					foreach (string tag in tagsStr)
 					{
-						string str = s.Trim();
-						if(str!="")
-							SpreadRecordManager.NewSpreadRecord(user,str);
+						string trimmedTag = tag.Trim();
+						if(trimmedTag!="")
+							SpreadRecordManager.NewSpreadRecord(user,trimmedTag);
 					}
 					Label2.Text = "添加成功,请继续添加";
 					TextBox1.Text="";

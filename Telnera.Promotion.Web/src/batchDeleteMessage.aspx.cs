@@ -38,9 +38,9 @@ namespace Telnera.Promotion.Web
 					owner = "touserID";
 				}
 				string[] ids = deleteIDS.Split((','));
-				foreach (string s in ids)
+				foreach (string idText in ids)
 				{
-					int id = Convert.ToInt32(s);
+					int id = Convert.ToInt32(idText);
 					if(Convert.ToInt32(MessageManager.GetMessageByID(id)[owner])==user.UserID)
 						MessageManager.DeteleMessageByID(messageDirection,id);
 				}

@@ -22,10 +22,10 @@ namespace Telnera.Promotion.Web
 			else
 			{
 				string[] ids = deleteIDS.Split((','));
-				foreach (string s in ids)
+				foreach (string idText in ids)
 				{
-					int id = Convert.ToInt32(s);
-					UserManager.DeleteFriendByID((User)SessionManager.GetUser(this),id);
+					int id = Convert.ToInt32(idText);
+					UserManager.DeleteFriendByID(SessionManager.GetUser(this),id);
 					
 				}
 				Response.Write("<script>alert('删除成功');</script>");
