@@ -122,10 +122,10 @@ namespace Telnera.Promotion.Web
 					int hour = ts.Hour;
 					if(hour < 6)
 						hour = 6;
-					int h = r.Next(hour-5,hour-2);
-					int m = r.Next(1,59);
-					int s = r.Next(1,59);
-					postTime = postTime +" " +h +":" +m+":" +s;
+					int newhour = r.Next(hour-5,hour-2);
+					int newmin = r.Next(1,59);
+					int newsec = r.Next(1,59);
+					postTime = postTime +" " +newhour +":" +newmin+":" +newsec;
 					comment.InsertTime = postTime;
 				}
 				//跳转页面

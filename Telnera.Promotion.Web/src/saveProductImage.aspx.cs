@@ -59,28 +59,28 @@ namespace Telnera.Promotion.Web
 				newProductImage.Title=title;
 				newProductImage.Memo=memo;
 				newProductImage.Writer=SessionManager.GetUser(this);
-				int PostID=ProductImageManager.NewProductImage(newProductImage);
+				int imageID=ProductImageManager.NewProductImage(newProductImage);
 				//把图片放到指定的目录
-				string temp=AppDomain.CurrentDomain.BaseDirectory;
-				temp=temp+"\\upimages\\product";
+				string productImageDir=AppDomain.CurrentDomain.BaseDirectory;
+				productImageDir=productImageDir+"\\upimages\\product";
 				string name=imagePath;
 				string small="small_"+name;
 				string between="between_"+name;
 				string middle="middle_"+name;
 				//根据产品ID计算目录
 				string imagesubdir=GenerateProductImgPath.Generate(pid);
-				if(!Directory.Exists(temp+"\\"+imagesubdir))
-					Directory.CreateDirectory(temp+"\\"+imagesubdir);
-				File.Copy(temp+"\\"+name,temp+"\\"+imagesubdir+"\\"+name);
-				File.Copy(temp+"\\"+small,temp+"\\"+imagesubdir+"\\"+small);
-				File.Copy(temp+"\\"+between,temp+"\\"+imagesubdir+"\\"+between);
-				File.Copy(temp+"\\"+middle,temp+"\\"+imagesubdir+"\\"+middle);
-				File.Delete(temp+"\\"+name);
-				File.Delete(temp+"\\"+small);
-				File.Delete(temp+"\\"+between);
-				File.Delete(temp+"\\"+middle);
+				if(!Directory.Exists(productImageDir+"\\"+imagesubdir))
+					Directory.CreateDirectory(productImageDir+"\\"+imagesubdir);
+				File.Copy(productImageDir+"\\"+name,productImageDir+"\\"+imagesubdir+"\\"+name);
+				File.Copy(productImageDir+"\\"+small,productImageDir+"\\"+imagesubdir+"\\"+small);
+				File.Copy(productImageDir+"\\"+between,productImageDir+"\\"+imagesubdir+"\\"+between);
+				File.Copy(productImageDir+"\\"+middle,productImageDir+"\\"+imagesubdir+"\\"+middle);
+				File.Delete(productImageDir+"\\"+name);
+				File.Delete(productImageDir+"\\"+small);
+				File.Delete(productImageDir+"\\"+between);
+				File.Delete(productImageDir+"\\"+middle);
 				//跳转页面
-                Response.Redirect("/productImage.aspx?imageID=" + PostID.ToString());
+                Response.Redirect("/productImage.aspx?imageID=" + imageID.ToString());
 			}
 		}
 

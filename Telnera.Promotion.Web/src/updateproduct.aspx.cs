@@ -22,16 +22,16 @@ namespace Telnera.Promotion.Web
 			Numeric productClass = Numeric.Parse(productClasses[productClasses.Length-1]);
 			string description = Request.Form["description"];
 
-			Product p = new Product();
-			p.ID = productID;
-			p.Name= productName;
-			p.Factory = factory;
-			p.Class = ProductClassManager.ProductClasses[productClass];
-			p.URL = url;
-			p.Description = description;
-			p.AddUser = SessionManager.GetUser(this);
+			Product product = new Product();
+			product.ID = productID;
+			product.Name= productName;
+			product.Factory = factory;
+			product.Class = ProductClassManager.ProductClasses[productClass];
+			product.URL = url;
+			product.Description = description;
+			product.AddUser = SessionManager.GetUser(this);
 
-			ProductManager.UpdateProduct(p,SessionManager.GetUser(this));
+			ProductManager.UpdateProduct(product,SessionManager.GetUser(this));
 			Response.Redirect("/product.aspx?pid="+productID);
 		}
 
