@@ -55,8 +55,8 @@ namespace Telnera.Promotion.Web
 			}
 			System.Random r1 = new System.Random();
 			System.Random r = new System.Random(r1.Next(1000,9999));
-			int pos = r.Next(1000,9999);
-			string imageName = DateTime.Now.Ticks.ToString()+pos.ToString();
+			int randomSuffix = r.Next(1000,9999);
+			string imageName = DateTime.Now.Ticks.ToString()+randomSuffix.ToString();
 			string savePath = AppDomain.CurrentDomain.BaseDirectory+"\\upimages";
 			if(!System.IO.Directory.Exists(savePath))
 				System.IO.Directory.CreateDirectory(savePath);

@@ -63,8 +63,8 @@ namespace Telnera.Promotion.Web
 				return;
 			}
 			Random r = new Random();
-			int pos = r.Next(1000,9999);
-			string imageName = DateTime.Now.Ticks.ToString()+pos.ToString();
+			int randomSuffix = r.Next(1000,9999);
+			string imageName = DateTime.Now.Ticks.ToString()+randomSuffix.ToString();
 			string savePath = AppDomain.CurrentDomain.BaseDirectory+"\\upimages\\bbs";
 			if(!System.IO.Directory.Exists(savePath))
 				System.IO.Directory.CreateDirectory(savePath);

@@ -19,22 +19,22 @@ namespace Telnera.Promotion.Web
 		{
 			string email = Request["email"];
 
-			System.Web.Mail.MailMessage result = new System.Web.Mail.MailMessage();
-			result.To = email;
-			result.From = "service@shop.example";
-			result.Subject = "您的新密码--来自示例商城";
+			System.Web.Mail.MailMessage mail = new System.Web.Mail.MailMessage();
+			mail.To = email;
+			mail.From = "service@shop.example";
+			mail.Subject = "您的新密码--来自示例商城";
 			string password = HandyProcess.GeneratePassword();
 			UserManager.SetPassword2(email,password);
-			result.Body = "您好!<br><br>&nbsp;&nbsp;您再示例商城的新密码为:" + password;
-			result.BodyFormat = System.Web.Mail.MailFormat.Html;
+			mail.Body = "您好!<br><br>&nbsp;&nbsp;您再示例商城的新密码为:" + password;
+			mail.BodyFormat = System.Web.Mail.MailFormat.Html;
 			
-			result.Fields.Add(@"http://schemas.microsoft.com/cdo/configuration/smtpauthenticate", "1"); // 必须验证
-			result.Fields.Add(@"http://schemas.microsoft.com/cdo/configuration/sendusername", "service");  // 发送邮件的用户名
-			result.Fields.Add(@"http://schemas.microsoft.com/cdo/configuration/sendpassword", "YOUR_SMTP_PASSWORD"); // 发送邮件的用户密码
+			mail.Fields.Add(@"http://schemas.microsoft.com/cdo/configuration/smtpauthenticate", "1"); // 必须验证
+			mail.Fields.Add(@"http://schemas.microsoft.com/cdo/configuration/sendusername", "service");  // 发送邮件的用户名
+			mail.Fields.Add(@"http://schemas.microsoft.com/cdo/configuration/sendpassword", "YOUR_SMTP_PASSWORD"); // 发送邮件的用户密码
 
 			System.Web.Mail.SmtpMail.SmtpServer = "smtp.shop.example";
 
-			System.Web.Mail.SmtpMail.Send(result);
+			System.Web.Mail.SmtpMail.Send(mail);
 
 			Response.Redirect("/loginForm.aspx");
 
