@@ -103,9 +103,9 @@ namespace Telnera.Promotion.Entity
 			cmd.CommandType = CommandType.StoredProcedure;
 			cmd.Parameters.Add("@classID", SqlDbType.Int);
 			cmd.Parameters["@classID"].Value = classID;
-			DataSet temp = DataAccess.ExecuteDataSet(cmd);
+			DataSet ds = DataAccess.ExecuteDataSet(cmd);
 			BrandCollection bc = new BrandCollection();
-			foreach(DataRow dr in temp.Tables[0].Rows)
+			foreach(DataRow dr in ds.Tables[0].Rows)
 			{
 				if(dr["id"]==System.DBNull.Value)continue;
 				
