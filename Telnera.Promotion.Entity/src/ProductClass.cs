@@ -227,12 +227,12 @@ namespace Telnera.Promotion.Entity
                     return 0;
                 else
                 {
-                    int ChildLevel= 0;
+                    int deepest= 0;
                     foreach ( ProductClass child in Children)
                     {
-                        if( child.ChildLevel>ChildLevel)	ChildLevel=child.ChildLevel;
+                        if( child.ChildLevel>deepest)	deepest=child.ChildLevel;
                     }
-                    return ChildLevel+1;
+                    return deepest+1;
                 }
             }
         }
@@ -248,12 +248,12 @@ namespace Telnera.Promotion.Entity
                     return 0;
                 else
                 {
-                    int FatherLevel = 0;
-                    for(ProductClass p = Parent;p!=null;FatherLevel++)
+                    int ancestors = 0;
+                    for(ProductClass p = Parent;p!=null;ancestors++)
                     {
                         p=p.Parent;
                     }
-                    return FatherLevel;
+                    return ancestors;
                 }
             }
         }
