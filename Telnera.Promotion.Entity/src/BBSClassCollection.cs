@@ -10,7 +10,7 @@ namespace Telnera.Promotion.Entity
 	{
 
 		/// <summary>
-		/// productClass by id
+		/// BBSClass by id
 		/// </summary>
 		public BBSClass this[Numeric id]
 		{
@@ -19,11 +19,11 @@ namespace Telnera.Promotion.Entity
 				// A null id or no match gives null; the first entry with a matching ID wins.
 				if (id != null)
 				{
-					foreach (BBSClass productClass in List)
+					foreach (BBSClass bbsClass in List)
 					{
-						if (productClass.ID != null && productClass.ID.Value == id.Value)
+						if (bbsClass.ID != null && bbsClass.ID.Value == id.Value)
 						{
-							return productClass;
+							return bbsClass;
 						}
 					}
 				}
@@ -32,7 +32,7 @@ namespace Telnera.Promotion.Entity
 		}
 
 		/// <summary>
-		/// productClass by index
+		/// BBSClass by index
 		/// </summary>
 		public BBSClass this[int index]
 		{
@@ -42,28 +42,28 @@ namespace Telnera.Promotion.Entity
 			}
 		}
 
-		public void Add(BBSClass productClass)
+		public void Add(BBSClass bbsClass)
 		{
-			List.Add(productClass);
+			List.Add(bbsClass);
 		}
 
 
 		public void BuildTree()
 		{
-			foreach (BBSClass productClass in List)
+			foreach (BBSClass bbsClass in List)
 			{
-				if (productClass.Parent != null)
+				if (bbsClass.Parent != null)
 				{
 					// Replaces Parent with this list's entry that has the same ID; with no such
 					// entry Parent becomes null and the entry stays a root.
-					productClass.Parent = this[productClass.Parent.ID];
-					if (productClass.Parent != null)
+					bbsClass.Parent = this[bbsClass.Parent.ID];
+					if (bbsClass.Parent != null)
 					{
-						if (productClass.Parent.Children == null)
+						if (bbsClass.Parent.Children == null)
 						{
-							productClass.Parent.Children = new BBSClassCollection();
+							bbsClass.Parent.Children = new BBSClassCollection();
 						}
-						productClass.Parent.Children.Add(productClass);
+						bbsClass.Parent.Children.Add(bbsClass);
 					}
 				}
 			}
