@@ -54,8 +54,7 @@ namespace Telnera.Promotion.Entity
 		/// </summary>
 		public string ToCity()
 		{
-			string citys = "北京;天津;上海;重庆";
-			string[] citylist = citys.Split(";".ToCharArray());
+			string[] citylist = "北京;天津;上海;重庆".Split(";".ToCharArray());
 			for(int i=0;i<citylist.Length;i++)
 			{
 				if(ProvinceName.IndexOf(citylist[i])>=0)
