@@ -115,9 +115,9 @@ namespace Telnera.Promotion.DataManager
 
 		public static DataRowCollection GetChildClass(int classID)
 		{
-			SqlConnection sql = new SqlConnection(DataAccessFactory.GetDataAccess().ConnectionString);
+			SqlConnection conn = new SqlConnection(DataAccessFactory.GetDataAccess().ConnectionString);
 			SqlCommand sc = new SqlCommand();
-			sc.Connection = sql;
+			sc.Connection = conn;
 			sc.CommandText = "sp_GetBBSChildClass";
 			sc.CommandType = CommandType.StoredProcedure;
 			sc.Parameters.Add("@classID",SqlDbType.Int);
@@ -138,8 +138,8 @@ namespace Telnera.Promotion.DataManager
 			if (ds.Tables[0].Rows.Count > 0)
 				return false;
 			sqlStr = "select top 1 id from bbssecondclass where parentID=" + id;
-			DataSet ds2 = DataAccessFactory.GetDataAccess().ExecuteDataSet(sqlStr, CommandType.Text, null);
-			if (ds2.Tables[0].Rows.Count > 0)
+			DataSet children = DataAccessFactory.GetDataAccess().ExecuteDataSet(sqlStr, CommandType.Text, null);
+			if (children.Tables[0].Rows.Count > 0)
 				return false;
 			sqlStr = "delete from bbssecondclass where id=" + id;
 			DataAccessFactory.GetDataAccess().ExecuteNonQuery(sqlStr, CommandType.Text, null);
@@ -177,9 +177,9 @@ namespace Telnera.Promotion.DataManager
         
 		public static void ClassTreeCombine(int classID,int parentID)
 		{
-			SqlConnection sql = new SqlConnection(DataAccessFactory.GetDataAccess().ConnectionString);
+			SqlConnection conn = new SqlConnection(DataAccessFactory.GetDataAccess().ConnectionString);
 			SqlCommand sc = new SqlCommand();
-			sc.Connection = sql;
+			sc.Connection = conn;
 			sc.CommandText = "sp_BBSClassTreeCombine";
 			sc.CommandType = CommandType.StoredProcedure;
 			sc.Parameters.Add("@classID",SqlDbType.Int);
@@ -193,9 +193,9 @@ namespace Telnera.Promotion.DataManager
 
 		public static void ClassTreeMerge(int classID,int destinationID)
 		{
-			SqlConnection sql = new SqlConnection(DataAccessFactory.GetDataAccess().ConnectionString);
+			SqlConnection conn = new SqlConnection(DataAccessFactory.GetDataAccess().ConnectionString);
 			SqlCommand sc = new SqlCommand();
-			sc.Connection = sql;
+			sc.Connection = conn;
 			sc.CommandText = "sp_BBSClassTreeMerge";
 			sc.CommandType = CommandType.StoredProcedure;
 			sc.Parameters.Add("@classID",SqlDbType.Int);
@@ -220,9 +220,9 @@ namespace Telnera.Promotion.DataManager
 
 		public static void Combine(int sourceID,int destinationID)
 		{
-			SqlConnection sql = new SqlConnection(DataAccessFactory.GetDataAccess().ConnectionString);
+			SqlConnection conn = new SqlConnection(DataAccessFactory.GetDataAccess().ConnectionString);
 			SqlCommand sc = new SqlCommand();
-			sc.Connection = sql;
+			sc.Connection = conn;
 			sc.CommandText = "sp_CombineSecondClass";
 			sc.CommandType = CommandType.StoredProcedure;
 			sc.Parameters.Add("@sourceID",SqlDbType.Int);
@@ -235,9 +235,9 @@ namespace Telnera.Promotion.DataManager
 
         public static int NewBBSClass(BBSClass pc)
         {
-            SqlConnection sql = new SqlConnection(DataAccessFactory.GetDataAccess().ConnectionString);
+            SqlConnection conn = new SqlConnection(DataAccessFactory.GetDataAccess().ConnectionString);
             SqlCommand sc = new SqlCommand();
-			sc.Connection = sql;
+			sc.Connection = conn;
 			sc.CommandText = "sp_NewBBSClass";
 			sc.CommandType = CommandType.StoredProcedure;
             sc.Parameters.Add("@parentID", SqlDbType.Int);
@@ -288,9 +288,9 @@ namespace Telnera.Promotion.DataManager
 
         private static void BBSClassTreeSequenceRestruct()
         {
-            SqlConnection sql = new SqlConnection(DataAccessFactory.GetDataAccess().ConnectionString);
+            SqlConnection conn = new SqlConnection(DataAccessFactory.GetDataAccess().ConnectionString);
             SqlCommand sc = new SqlCommand();
-			sc.Connection = sql;
+			sc.Connection = conn;
 			sc.CommandText = "sp_BBSClassTreeSequenceRestruct";
 			sc.CommandType = CommandType.StoredProcedure;
 			DataAccessFactory.GetDataAccess().ExecuteNonQuery(sc);
@@ -302,9 +302,9 @@ namespace Telnera.Promotion.DataManager
         /// </summary>
         public static void ClearTopicClass()
         {
-            SqlConnection sql = new SqlConnection(DataAccessFactory.GetDataAccess().ConnectionString);
+            SqlConnection conn = new SqlConnection(DataAccessFactory.GetDataAccess().ConnectionString);
             SqlCommand sc = new SqlCommand();
-            sc.Connection = sql;
+            sc.Connection = conn;
             sc.CommandText = "sp_ClearTopicClass";
             sc.CommandType = CommandType.StoredProcedure;
             DataAccessFactory.GetDataAccess().ExecuteNonQuery(sc);
@@ -312,9 +312,9 @@ namespace Telnera.Promotion.DataManager
 
         public static void UpdateBBSClass(BBSClass pc)
         {
-            SqlConnection sc = new SqlConnection(DataAccessFactory.GetDataAccess().ConnectionString);
+            SqlConnection conn = new SqlConnection(DataAccessFactory.GetDataAccess().ConnectionString);
             SqlCommand sqlCmd = new SqlCommand();
-            sqlCmd.Connection = sc;
+            sqlCmd.Connection = conn;
             sqlCmd.CommandText = "sp_UpdateBBSClass";
             sqlCmd.CommandType = CommandType.StoredProcedure;
             sqlCmd.Parameters.Add("@classID", SqlDbType.Int);
