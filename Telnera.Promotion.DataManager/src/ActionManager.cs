@@ -63,11 +63,9 @@ namespace Telnera.Promotion.DataManager
         /// </summary>
         public static DataRowCollection GetActionsByID(int actionID)
         {
-            DataTable dt = null;
             string sql = "select * from content where id=" + actionID;
             DataSet ds = DataAccessFactory.GetDataAccess().ExecuteDataSet(sql, CommandType.Text, null);
-            dt = ds.Tables[0];
-            return dt.Rows;
+            return ds.Tables[0].Rows;
         }
 
         /// <summary>
@@ -123,7 +121,6 @@ namespace Telnera.Promotion.DataManager
 		/// </summary>
         public static DataRowCollection GetEffectiveAction(int classID, int provinceID, int cityID)
         {
-            DataTable dt = null;
             string sql = "select * from content where 1=1";
             if (classID > 0)
                 sql += " and classID=" + classID;
@@ -135,8 +132,7 @@ namespace Telnera.Promotion.DataManager
             // For example, on 2024-03-03 an End_Time of 2024-03-03 is kept.
             sql += " and End_Time>='" + DateTime.Today.ToString("yyyy-MM-dd") + "'";
             DataSet ds = DataAccessFactory.GetDataAccess().ExecuteDataSet(sql, CommandType.Text, null);
-            dt = ds.Tables[0];
-            return dt.Rows;
+            return ds.Tables[0].Rows;
         }
 
 		/// <summary>

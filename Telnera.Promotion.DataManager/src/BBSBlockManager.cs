@@ -71,7 +71,7 @@ namespace Telnera.Promotion.DataManager
         {
             // Straight quotes in the name become the full-width ‘ character. A name such as O'Neil
             // is stored as O‘Neil.
-            string sql = "insert into bbsblock(name,sequence) values('" + name.Replace("'", "‘") + "'," + sequence + ")"; ;
+            string sql = "insert into bbsblock(name,sequence) values('" + name.Replace("'", "‘") + "'," + sequence + ")";
             DataAccessFactory.GetDataAccess().ExecuteNonQuery(sql, CommandType.Text, null);
             Refresh();
         }
