@@ -9,12 +9,12 @@ using Telnera.Com.Entity;
 namespace Telnera.Promotion.DataManager {
 
 	/// <summary>
-	/// Static state shared by every caller. m_ht records known titles, m_relateTopicHash caches
+	/// Static state shared by every caller. m_titleHash records known titles, m_relateTopicHash caches
 	/// related-topic rows by keyword key, and the *TS spans set how long each timed cache stays
 	/// fresh.
 	/// </summary>
 	public class BBSTopicManager {
-		static Hashtable m_ht = new Hashtable();
+		static Hashtable m_titleHash = new Hashtable();
 		static Hashtable m_relateTopicHash = new Hashtable();
 
 		static DateTime m_GetHotTopicTime;
@@ -34,7 +34,7 @@ namespace Telnera.Promotion.DataManager {
 		public BBSTopicManager() {	}
 
 		/// <summary>
-		/// Loads every existing title into m_ht so haveExistTitle can answer without querying. The
+		/// Loads every existing title into m_titleHash so haveExistTitle can answer without querying. The
 		/// value stored is always 1; only the key matters.
 		/// </summary>
 		public static void InitTopicHash()
@@ -42,12 +42,12 @@ namespace Telnera.Promotion.DataManager {
 			string sql = "select id,title from bbsTopic";
 			DataSet ds = DataAccessFactory.GetDataAccess().ExecuteDataSet(sql, CommandType.Text, null);
 			foreach (DataRow dr in ds.Tables[0].Rows)
-				lock (m_ht.SyncRoot) m_ht[dr["title"]] = 1;
+				lock (m_titleHash.SyncRoot) m_titleHash[dr["title"]] = 1;
 		}
 
 		public static bool haveExistTitle(string title)
 		{
-			if (m_ht.ContainsKey(title)) return true;
+			if (m_titleHash.ContainsKey(title)) return true;
 			return false;
 		}
 
@@ -79,7 +79,7 @@ namespace Telnera.Promotion.DataManager {
 			// The first column of the first row from sp_NewTopic is returned as the new topic's
 			// id; the title counts as existing once the insert has run.
 			int id = Convert.ToInt32(DataAccessFactory.GetDataAccess().ExecuteScalar(myCommand));
-			lock (m_ht.SyncRoot) m_ht[topic.Title] = 1;
+			lock (m_titleHash.SyncRoot) m_titleHash[topic.Title] = 1;
 			return id;
 		}
 
@@ -93,14 +93,14 @@ namespace Telnera.Promotion.DataManager {
 			foreach (DataRow dr in ds.Tables[0].Rows)
 				TopicTagManager.GetTagByID(Convert.ToInt32(dr["keywordID"]));
 
-			string sql2 = "select * from bbstopic with(nolock) where id=" + topicID;
-			DataSet ds2 = DataAccessFactory.GetDataAccess().ExecuteDataSet(sql2, CommandType.Text, null);    
-			if (ds2.Tables[0].Rows.Count>0)
+			string topicSql = "select * from bbstopic with(nolock) where id=" + topicID;
+			DataSet topicDs = DataAccessFactory.GetDataAccess().ExecuteDataSet(topicSql, CommandType.Text, null);    
+			if (topicDs.Tables[0].Rows.Count>0)
 			{
-				// Reading a topic also records its title in m_ht. Null is returned when no row has
+				// Reading a topic also records its title in m_titleHash. Null is returned when no row has
 				// that id.
-				lock (m_ht.SyncRoot) m_ht[ds2.Tables[0].Rows[0]["title"].ToString()] = 1;
-				return ds2.Tables[0].Rows[0];
+				lock (m_titleHash.SyncRoot) m_titleHash[topicDs.Tables[0].Rows[0]["title"].ToString()] = 1;
+				return topicDs.Tables[0].Rows[0];
 			}
 			return null;
 		}
@@ -157,7 +157,7 @@ namespace Telnera.Promotion.DataManager {
 			myCommand.Parameters.Add("@keyword", SqlDbType.NVarChar, 100 );
 			myCommand.Parameters["@keyword"].Value = topic.Keyword;
 			DataAccessFactory.GetDataAccess().ExecuteNonQuery(myCommand);
-			lock (m_ht.SyncRoot) m_ht[topic.Title] = 1;
+			lock (m_titleHash.SyncRoot) m_titleHash[topic.Title] = 1;
 		}
 
 		public static void UpdateClickNum(int topicID)
@@ -562,8 +562,7 @@ namespace Telnera.Promotion.DataManager {
 				newMemoryDRC.UpdateTime = DateTime.Now;
 				lock (m_GetRelateImageTopicHash.SyncRoot) m_GetRelateImageTopicHash[theKey] = newMemoryDRC;
 			}
-			MemoryDataRowCollection DRC = (MemoryDataRowCollection)m_GetRelateImageTopicHash[theKey];
-			DataRowCollection theTopic = DRC.DRC;
+			DataRowCollection theTopic = ((MemoryDataRowCollection)m_GetRelateImageTopicHash[theKey]).DRC;
 			ArrayList myList = new ArrayList();
 			foreach (DataRow theRow in theTopic)
 				if (idstr==null || ("," + idstr + ",").IndexOf("," + Convert.ToString(theRow["id"]) + ",")==-1)
