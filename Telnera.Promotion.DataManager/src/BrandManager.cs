@@ -173,15 +173,15 @@ namespace Telnera.Promotion.DataManager
 		{
 			string sql="select a.* from brandClass a join brandandclassRelation b on a.id=b.classid where b.brandID="+brandID;
 			DataSet ds= DataAccessFactory.GetDataAccess().ExecuteDataSet(sql,CommandType.Text,null);
-			string s="";
+			string classNames="";
 			foreach (DataRow dr in ds.Tables[0].Rows)
 			{
-				if (s=="")
-					s=dr["name"].ToString();
+				if (classNames=="")
+					classNames=dr["name"].ToString();
 				else
-					s=s+"|"+dr["name"].ToString();
+					classNames=classNames+"|"+dr["name"].ToString();
 			}
-			return s;
+			return classNames;
 		}
 
 		/// <summary>

@@ -11,7 +11,7 @@ namespace Telnera.Promotion.DataManager
 		/// Cache of tag text by keyword ID, shared across requests, so it is a synchronized
 		/// Hashtable. Entries are never removed.
 		/// </summary>
-		private static System.Collections.Hashtable m_TagHash=Hashtable.Synchronized(new Hashtable());
+		private static Hashtable m_TagHash=Hashtable.Synchronized(new Hashtable());
 
 		public CommentTagManager()
 		{
@@ -44,15 +44,15 @@ namespace Telnera.Promotion.DataManager
 		{
 			string sql="select top 10 * from keyword where classID=(select top 1 classID from product where id="+productID+") order by productCount desc";
 			DataSet ds=DataAccessFactory.GetDataAccess().ExecuteDataSet(sql,CommandType.Text,null);
-			string keyword="";
+			string keywords="";
 			foreach (DataRow dr in ds.Tables[0].Rows)
 			{
-				if (keyword=="") 
-					keyword="'"+dr["keyword"]+"'";
+				if (keywords=="") 
+					keywords="'"+dr["keyword"]+"'";
 				else
-					keyword+=",'"+dr["keyword"]+"'";
+					keywords+=",'"+dr["keyword"]+"'";
 			}
-			return keyword;
+			return keywords;
 		}
 
 		/// <summary>

@@ -59,13 +59,13 @@ namespace Telnera.Promotion.DataManager
 						if (cityID>0)
 						{
 							sql="select * from district where parentid="+provinceID+" and id="+cityID;
-							DataSet ds1= DataAccessFactory.GetDataAccess().ExecuteDataSet(sql,CommandType.Text,null);
-							if (ds1!=null && ds1.Tables.Count>0 && ds1.Tables[0]!=null && ds1.Tables[0].Rows.Count>0)
+							DataSet cityDs= DataAccessFactory.GetDataAccess().ExecuteDataSet(sql,CommandType.Text,null);
+							if (cityDs!=null && cityDs.Tables.Count>0 && cityDs.Tables[0]!=null && cityDs.Tables[0].Rows.Count>0)
 							{
-								DataRow dr1=ds1.Tables[0].Rows[0];
+								DataRow cityRow=cityDs.Tables[0].Rows[0];
 								dis.CityID=cityID;
-								dis.CityName=dr1["name"].ToString();
-								if (dr1["zipcode"]!=System.DBNull.Value) dis.Zipcode=Convert.ToInt32(dr1["zipcode"]);
+								dis.CityName=cityRow["name"].ToString();
+								if (cityRow["zipcode"]!=System.DBNull.Value) dis.Zipcode=Convert.ToInt32(cityRow["zipcode"]);
 							}
 						}
 						m_DistrictHash[key]=dis;
