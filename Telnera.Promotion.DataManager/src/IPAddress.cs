@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.SqlClient;
 using Telnera.Promotion.Entity;
 using Telnera.Com.DataAccess;
-using Telnera.Promotion.DataManager;
 
 namespace Telnera.Promotion.DataManager
 {
