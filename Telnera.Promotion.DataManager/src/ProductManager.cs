@@ -70,21 +70,21 @@ static DataTable m_DT;
 				new SqlParameter("@keyword1","%"+keyword1+"%")
 			});
 			DataRowCollection rows = dataset.Tables[0].Rows;
-			// Limit of the list. flag counts rows read; the break keeps the list at 50 even if a
+			// Limit of the list. rowsRead counts rows read; the break keeps the list at 50 even if a
 			// query returns more.
-			int i = 50;
-			int flag = 0;
+			int limit = 50;
+			int rowsRead = 0;
 			foreach(DataRow row in rows){
-				flag++;
-				if(flag>i)
+				rowsRead++;
+				if(rowsRead>limit)
 					break;
 				list.Add(row);
 			}
 			// If the first query gave 30 rows, want is 20 and the second query asks for top 20
 			// only.
-			if(flag<i){
+			if(rowsRead<limit){
 				//还需要几个
-				int want = i-flag;
+				int want = limit-rowsRead;
 				// want is a computed int, so concatenating it into the SQL is safe; the keywords
 				// stay parameters.
 				sql = "select top "+want+" * from product2 with(nolock) where name like @keyword2 and name not like @keyword1";
@@ -94,15 +94,15 @@ static DataTable m_DT;
 				});
 				DataRowCollection rows2 = dataset2.Tables[0].Rows;
 				foreach(DataRow row in rows2){
-					flag++;
-					if(flag>i)
+					rowsRead++;
+					if(rowsRead>limit)
 						break;
 					list.Add(row);
 				}
 			}
-			if(flag<i){
+			if(rowsRead<limit){
 				//还需要几个
-				int want = i-flag;
+				int want = limit-rowsRead;
 				sql = "select top "+want+" * from product2 with(nolock) where name like @keyword3 and name not like @keyword2 and name not like @keyword1";
 				DataSet dataset3 = DataAccessFactory.GetDataAccess().ExecuteDataSet(sql,CommandType.Text,new IDataParameter[]{
 					new SqlParameter("@keyword3","%"+keyword3+"%"),
@@ -111,8 +111,8 @@ static DataTable m_DT;
 				});
 				DataRowCollection rows3 = dataset3.Tables[0].Rows;
 				foreach(DataRow row in rows3){
-					flag++;
-					if(flag>i)
+					rowsRead++;
+					if(rowsRead>limit)
 						break;
 					list.Add(row);
 				}
@@ -159,11 +159,10 @@ static DataTable m_DT;
 			//更新类别中的品牌项
 			product.Class.Brands[product.BrandID] = BrandManager.Brands[product.BrandID];
 			// Walks up until the root, whose Parent is null.
-			for(ProductClass temp = product.Class.Parent;temp!=null;temp=temp.Parent){
-				temp.Brands[product.BrandID] = BrandManager.Brands[product.BrandID];
+			for(ProductClass parent = product.Class.Parent;parent!=null;parent=parent.Parent){
+				parent.Brands[product.BrandID] = BrandManager.Brands[product.BrandID];
 			}
-			Int32 count = Convert.ToInt32(DataAccessFactory.GetDataAccess().ExecuteScalar(command));
-			return count;
+			return Convert.ToInt32(DataAccessFactory.GetDataAccess().ExecuteScalar(command));
 		}
 		
 
@@ -303,8 +302,8 @@ static DataTable m_DT;
 			DataAccessFactory.GetDataAccess().ExecuteNonQuery(command);
 			//更新类别中的品牌项
 			product.Class.Brands[product.BrandID] = BrandManager.Brands[product.BrandID];
-			for(ProductClass temp = product.Class.Parent;temp!=null;temp=temp.Parent){
-				temp.Brands[product.BrandID] = BrandManager.Brands[product.BrandID];
+			for(ProductClass parent = product.Class.Parent;parent!=null;parent=parent.Parent){
+				parent.Brands[product.BrandID] = BrandManager.Brands[product.BrandID];
 			}
 		}
 
