@@ -68,9 +68,7 @@ namespace Telnera.Promotion.DataManager
 				Init();
 				// The class must exist in ProductClasses for this lookup to succeed.
 				ProductClass pc = ProductClassManager.ProductClasses[Numeric.Parse(classID)];
-				string sid = pc.GetIDString();
-				char[] sep = {','};
-				string[] sids = sid.Split(sep);
+				string[] sids = pc.GetIDString().Split(',');
 				// Each part of the comma-separated id path fills class1 to class5 in order; a path
 				// of "1,7,23" gives class1=1, class2=7, class3=23 and leaves the rest null. More
 				// than five parts do not fit the table.
