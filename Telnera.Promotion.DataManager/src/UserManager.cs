@@ -50,7 +50,6 @@ namespace Telnera.Promotion.DataManager
 				user.UserName = dr["userName"].ToString();
 				user.Email = dr["email"].ToString();
 				user.UserType = System.Convert.ToInt32(dr["userType"]);
-				user.Email = dr["email"].ToString();
 				user.RealName = dr["companyName"].ToString();
 				user.MessageCount = System.Convert.ToInt32(dr["messageCount"]);
 				//更新，让极光的连接字符串生效
