@@ -40,7 +40,7 @@ namespace Telnera.Promotion.Web
 		}
 		public static bool IsWriter(string userName,Page page)
 		{
-			User user = (User)GetUser(page);
+			User user = GetUser(page);
 			if(user == null)
 				return false;
 			if(user.UserName == userName || user.IsSuperUser)
