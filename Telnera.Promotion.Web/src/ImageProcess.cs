@@ -57,9 +57,7 @@ namespace Telnera.Promotion.Web {
             }
 
 
-            string itemImagePage = logFileName + upPhoto.FileName.Substring(upPhoto.FileName.LastIndexOf("."));
-
-            return itemImagePage;
+            return logFileName + upPhoto.FileName.Substring(upPhoto.FileName.LastIndexOf("."));
         }
         public static string SaveImage(string url, string path) {
             string fileExtension = url.Substring(url.LastIndexOf(".")).ToLower();
@@ -101,9 +99,7 @@ namespace Telnera.Promotion.Web {
                 File.Delete(LocationAllPage);
             }
 
-            string ImageSaveFullPath = itemPageBasePath + "/" + logDate;
-
-            return ImageSaveFullPath;
+            return itemPageBasePath + "/" + logDate;
         }
         /// <summary>
         /// 压缩图片
