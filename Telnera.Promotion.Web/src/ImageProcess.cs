@@ -85,21 +85,21 @@ namespace Telnera.Promotion.Web {
             //判断图片是否超过指定大小，如果超过则压缩。
             Image itemImage = Image.FromFile(LocationAllPage.Replace('\\', '/'));
 
-            string logDate = DateTime.Now.Ticks.ToString() + itemRand.ToString() + fileExtension;
+            string fileName = DateTime.Now.Ticks.ToString() + itemRand.ToString() + fileExtension;
 
-            string localtionAll = itemLocationPage + "\\" + logDate;
+            string savePath = itemLocationPage + "\\" + fileName;
 
             try {
                 if (itemImage.Width >= 1024 || itemImage.Height > 768)
-                    CompressImage(LocationAllPage, localtionAll, 1024, 768);
+                    CompressImage(LocationAllPage, savePath, 1024, 768);
                 else
-                    itemImage.Save(localtionAll.Replace('\\', '/'));
+                    itemImage.Save(savePath.Replace('\\', '/'));
             } finally {
                 itemImage.Dispose();
                 File.Delete(LocationAllPage);
             }
 
-            return itemPageBasePath + "/" + logDate;
+            return itemPageBasePath + "/" + fileName;
         }
         /// <summary>
         /// 压缩图片
