@@ -114,10 +114,10 @@ namespace Telnera.Promotion.Web {
                 int dheight = 0;
                 if ((double)img.Width / width > (double)img.Height / height) {
                     dwidth = width;
-                    dheight = Convert.ToInt32(img.Height * width / img.Width);
+                    dheight = img.Height * width / img.Width;
 
                 } else {
-                    dwidth = Convert.ToInt32(height * img.Width / img.Height);
+                    dwidth = height * img.Width / img.Height;
                     dheight = height;
                 }
 
