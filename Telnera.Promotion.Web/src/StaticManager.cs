@@ -16,7 +16,7 @@ namespace Telnera.Promotion.Web
 	public class StaticManager
 	{
 		private static Hashtable m_StaticHash = Hashtable.Synchronized(new Hashtable());
-		private static bool bRun2 = false;
+		private static bool bRun = false;
 		private static string BaseDirectory = AppDomain.CurrentDomain.BaseDirectory;
 		public StaticManager()
 		{
@@ -109,20 +109,20 @@ namespace Telnera.Promotion.Web
 		{
 			Telnera.Com.Log.Log.Info("开始了staticManager线程");
 			Read();
-			m_StaticThread2 = new Thread(new ThreadStart(Run2));
-			bRun2 = true;
-			m_StaticThread2.Start();
+			m_StaticThread = new Thread(new ThreadStart(Run));
+			bRun = true;
+			m_StaticThread.Start();
      
 		}
-		private static Thread m_StaticThread2;
+		private static Thread m_StaticThread;
 		private static Queue m_NeedStaticQueue = Queue.Synchronized(new Queue()); 
 		/// <summary>
 		/// 用作二次静态
 		/// </summary>
 		private static Queue m_NeedStaticQueue2 = Queue.Synchronized(new Queue()); 
-		private static void Run2()
+		private static void Run()
 		{
-			while(bRun2)
+			while(bRun)
 			{
 				
 				StaticObject s;
@@ -221,10 +221,10 @@ namespace Telnera.Promotion.Web
 
 		public static void Stop()
 		{
-			bRun2 = false;
+			bRun = false;
 			Telnera.Com.Log.Log.Info("停止了staticManager线程");
 			System.Threading.Thread.Sleep(500);
-			m_StaticThread2.Abort();
+			m_StaticThread.Abort();
 			Save();
 			TopicListStatic.Stop();
 		}
