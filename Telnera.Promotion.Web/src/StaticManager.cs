@@ -176,10 +176,10 @@ namespace Telnera.Promotion.Web
 		private static void Read()
 		{
 			string directory = BaseDirectory + "/topicStatic";
-			string psath = directory +"/staticlist.txt";
-			if(File.Exists(psath))
+			string path = directory +"/staticlist.txt";
+			if(File.Exists(path))
 			{
-				StreamReader sr = new StreamReader(psath, System.Text.Encoding.Default);
+				StreamReader sr = new StreamReader(path, System.Text.Encoding.Default);
 				sr.BaseStream.Seek(0, SeekOrigin.Begin);
     
 				while(sr.Peek() > -1)
