@@ -184,13 +184,13 @@ namespace Telnera.Promotion.Web
     
 				while(sr.Peek() > -1)
 				{
-					string str = sr.ReadLine();
-					string[] strs = str.Split(('\t'));
-					if(strs.Length==2 && strs[0].Trim()!="" && strs[1].Trim()!="")
+					string line = sr.ReadLine();
+					string[] fields = line.Split('\t');
+					if(fields.Length==2 && fields[0].Trim()!="" && fields[1].Trim()!="")
 					{
 						StaticObject s = new StaticObject();
-						s.Source = strs[0];
-						s.Destination = strs[1];
+						s.Source = fields[0];
+						s.Destination = fields[1];
 						s.IsFinished = true;
 						s.StaticCount = 1;
 						m_StaticHash[s.Source] = s;
