@@ -28,22 +28,22 @@ namespace Telnera.Promotion.Web
 			if(!m_StaticHash.ContainsKey(url))
 			{
 				Log.Info("添加了:"+url);
-				StaticObject s = new StaticObject();
-				s.Source = url;
-				s.Destination = destination;
-				s.IsFinished = false;
-				m_StaticHash[url] = s;
+				StaticObject staticObj = new StaticObject();
+				staticObj.Source = url;
+				staticObj.Destination = destination;
+				staticObj.IsFinished = false;
+				m_StaticHash[url] = staticObj;
 				StaticObjectManager.NewStaticObject(url,destination);
-				m_NeedStaticQueue.Enqueue(s);
+				m_NeedStaticQueue.Enqueue(staticObj);
 			}
 			else
 			{
-				StaticObject s = (StaticObject)m_StaticHash[url];
-				if(s.IsFinished)
+				StaticObject staticObj = (StaticObject)m_StaticHash[url];
+				if(staticObj.IsFinished)
 				{
-					s.IsFinished = false;
-					m_StaticHash[url] = s;
-					m_NeedStaticQueue.Enqueue(s);
+					staticObj.IsFinished = false;
+					m_StaticHash[url] = staticObj;
+					m_NeedStaticQueue.Enqueue(staticObj);
 				}
 			}
 			
@@ -55,13 +55,13 @@ namespace Telnera.Promotion.Web
 			if(!m_StaticHash.ContainsKey(url))
 			{
 				Log.Info("添加了:"+url);
-				StaticObject s = new StaticObject();
-				s.Source = url;
-				s.Destination = destination;
-				s.IsFinished = false;
-				m_StaticHash[url] = s;
+				StaticObject staticObj = new StaticObject();
+				staticObj.Source = url;
+				staticObj.Destination = destination;
+				staticObj.IsFinished = false;
+				m_StaticHash[url] = staticObj;
 				StaticObjectManager.NewStaticObject(url,destination);
-				m_NeedStaticQueue.Enqueue(s);
+				m_NeedStaticQueue.Enqueue(staticObj);
 			}
 		}
 
@@ -72,14 +72,14 @@ namespace Telnera.Promotion.Web
 			if(!m_StaticHash.ContainsKey(url))
 			{
 				Log.Info("添加了:"+url);
-				StaticObject s = new StaticObject();
-				s.Source = url;
-				s.Destination = destination;
-				s.IsFinished = false;
-				s.StaticCount = staticCount;
-				m_StaticHash[url] = s;
+				StaticObject staticObj = new StaticObject();
+				staticObj.Source = url;
+				staticObj.Destination = destination;
+				staticObj.IsFinished = false;
+				staticObj.StaticCount = staticCount;
+				m_StaticHash[url] = staticObj;
 				StaticObjectManager.NewStaticObject(url,destination);
-				m_NeedStaticQueue.Enqueue(s);
+				m_NeedStaticQueue.Enqueue(staticObj);
 			}
 		}
 
@@ -88,9 +88,9 @@ namespace Telnera.Promotion.Web
 		{
 			if(m_StaticHash.ContainsKey(url))
 			{
-				StaticObject s = (StaticObject)m_StaticHash[url];
-				if(s.IsFinished)
-					return s.Destination;
+				StaticObject staticObj = (StaticObject)m_StaticHash[url];
+				if(staticObj.IsFinished)
+					return staticObj.Destination;
 				else
 					return url;
 			}
@@ -125,12 +125,12 @@ namespace Telnera.Promotion.Web
 			while(bRun)
 			{
 				
-				StaticObject s;
+				StaticObject staticObj;
 				
 				if(m_NeedStaticQueue.Count > 0)
-					s = (StaticObject)m_NeedStaticQueue.Dequeue();
+					staticObj = (StaticObject)m_NeedStaticQueue.Dequeue();
 				else if(m_NeedStaticQueue2.Count > 0)
-					s = (StaticObject)m_NeedStaticQueue2.Dequeue();
+					staticObj = (StaticObject)m_NeedStaticQueue2.Dequeue();
 				else
 				{
 					System.Threading.Thread.Sleep(2000);
@@ -138,36 +138,36 @@ namespace Telnera.Promotion.Web
 				}
 				try
 				{
-					string url = System.Configuration.ConfigurationSettings.AppSettings["Domain"]+s.Source;
-					string directory = s.Destination.Substring(0,s.Destination.LastIndexOf("/"));
+					string url = System.Configuration.ConfigurationSettings.AppSettings["Domain"]+staticObj.Source;
+					string directory = staticObj.Destination.Substring(0,staticObj.Destination.LastIndexOf("/"));
 					directory = BaseDirectory+directory;
 					if(!System.IO.Directory.Exists(directory))
 						System.IO.Directory.CreateDirectory(directory);
 					Log.Info("2url地址:"+url);
-					Log.Info("2存储地址:"+BaseDirectory+s.Destination);
-					s.IsFinished = false;
-					m_StaticHash[s.Source] = s;
-					string destination = BaseDirectory+s.Destination;
+					Log.Info("2存储地址:"+BaseDirectory+staticObj.Destination);
+					staticObj.IsFinished = false;
+					m_StaticHash[staticObj.Source] = staticObj;
+					string destination = BaseDirectory+staticObj.Destination;
 					string result = HttpUtil.GetHttp(url);
 					if(result.Length < 200)
-						m_NeedStaticQueue.Enqueue(s);
+						m_NeedStaticQueue.Enqueue(staticObj);
 					else
 					{
 						using(StreamWriter sw = new StreamWriter(destination,false, System.Text.Encoding.Default))
 							sw.Write(result);
-						s.IsFinished = true;
-						if(s.StaticCount==2)
+						staticObj.IsFinished = true;
+						if(staticObj.StaticCount==2)
 						{
-							s.StaticCount--;
-							m_NeedStaticQueue2.Enqueue(s);
+							staticObj.StaticCount--;
+							m_NeedStaticQueue2.Enqueue(staticObj);
 						}
-						m_StaticHash[s.Source] = s;
+						m_StaticHash[staticObj.Source] = staticObj;
 					}
 				}
 				catch(Exception ex)
 				{
-					Log.Info("StaticManager:"+s.Source+" "+ex.ToString());
-					m_NeedStaticQueue.Enqueue(s);
+					Log.Info("StaticManager:"+staticObj.Source+" "+ex.ToString());
+					m_NeedStaticQueue.Enqueue(staticObj);
 				}
 				System.Threading.Thread.Sleep(2000);
 			}
@@ -188,12 +188,12 @@ namespace Telnera.Promotion.Web
 					string[] fields = line.Split('\t');
 					if(fields.Length==2 && fields[0].Trim()!="" && fields[1].Trim()!="")
 					{
-						StaticObject s = new StaticObject();
-						s.Source = fields[0];
-						s.Destination = fields[1];
-						s.IsFinished = true;
-						s.StaticCount = 1;
-						m_StaticHash[s.Source] = s;
+						StaticObject staticObj = new StaticObject();
+						staticObj.Source = fields[0];
+						staticObj.Destination = fields[1];
+						staticObj.IsFinished = true;
+						staticObj.StaticCount = 1;
+						m_StaticHash[staticObj.Source] = staticObj;
 						
 					}
 				}
@@ -211,10 +211,10 @@ namespace Telnera.Promotion.Web
 			string path = directory +"/staticlist.txt";
 			StreamWriter sw = new StreamWriter(path,false, System.Text.Encoding.Default);
       
-			foreach(StaticObject s in m_StaticHash.Values)
+			foreach(StaticObject staticObj in m_StaticHash.Values)
 			{         
-				if(s.IsFinished && s.StaticCount==1)
-					sw.WriteLine(s.Source+"\t"+s.Destination);
+				if(staticObj.IsFinished && staticObj.StaticCount==1)
+					sw.WriteLine(staticObj.Source+"\t"+staticObj.Destination);
 			}
 			sw.Close();
 		}
