@@ -23,7 +23,7 @@ namespace Telnera.Promotion.Web
         /// <summary>
         /// The same entries in the order they were added; Run scans this list on every pass.
         /// </summary>
-        private static ArrayList m_AL = ArrayList.Synchronized(new ArrayList());
+        private static ArrayList m_StaticList = ArrayList.Synchronized(new ArrayList());
         private static Thread m_StaticThread;
         private static Thread m_StaticThread2;
         private static bool bRun = false;
@@ -56,7 +56,7 @@ namespace Telnera.Promotion.Web
                 staticObj.LastUpdateTime=DateTime.Now.AddMinutes(-minutes-1);
                 staticObj.IsFinished=false;
                 m_StaticHash[url] = staticObj;
-                m_AL.Add(staticObj);
+                m_StaticList.Add(staticObj);
             }
         }
         public static void AddStaticOnlyOnce(string url)
@@ -76,7 +76,7 @@ namespace Telnera.Promotion.Web
                 staticObj.IsFinished=false;
 
                 m_StaticHash[url] = staticObj;
-                m_AL.Add(staticObj);
+                m_StaticList.Add(staticObj);
                 m_NeedStaticQueue.Enqueue(staticObj);
             }
             else
@@ -103,7 +103,7 @@ namespace Telnera.Promotion.Web
                 staticObj.LastUpdateTime=DateTime.Now.AddMinutes(-minutes-1);
                 staticObj.IsFinished=false;
                 m_StaticHash[url] = staticObj;
-                m_AL.Add(staticObj);
+                m_StaticList.Add(staticObj);
             }
         }
 
@@ -211,9 +211,9 @@ namespace Telnera.Promotion.Web
             {
                 // Count is read again on each iteration, so entries added during a pass are
                 // visited in that same pass.
-                for (int i = 0; i < m_AL.Count; i++)
+                for (int i = 0; i < m_StaticList.Count; i++)
                 {
-                    StaticObject staticObj=(StaticObject)m_AL[i];
+                    StaticObject staticObj=(StaticObject)m_StaticList[i];
 
                     if (!bRun)
                     {
