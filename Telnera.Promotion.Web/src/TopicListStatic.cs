@@ -170,11 +170,11 @@ namespace Telnera.Promotion.Web
                     try
                     {
                         string url=ConfigurationSettings.AppSettings["Domain"]+staticObj.Source;
-                        string tempDir=staticObj.Destination.Substring(0,staticObj.Destination.LastIndexOf("/"));
-                        tempDir=BaseDirectory+tempDir;
-                        Log.Info("2目录为:"+tempDir);
-                        if(!Directory.Exists(tempDir))
-                            Directory.CreateDirectory(tempDir);
+                        string directory=staticObj.Destination.Substring(0,staticObj.Destination.LastIndexOf("/"));
+                        directory=BaseDirectory+directory;
+                        Log.Info("2目录为:"+directory);
+                        if(!Directory.Exists(directory))
+                            Directory.CreateDirectory(directory);
                         Log.Info("2url地址:"+url);
                         Log.Info("2存储地址:"+BaseDirectory+staticObj.Destination);
                         // On failure the entry goes back to the tail of the queue, so the other queued
@@ -231,11 +231,11 @@ namespace Telnera.Promotion.Web
                         try
                         {
                             string url=ConfigurationSettings.AppSettings["Domain"]+staticObj.Source;
-                            string tempDir=staticObj.Destination.Substring(0,staticObj.Destination.LastIndexOf("/"));
-                            tempDir=BaseDirectory+tempDir;
-                            Log.Info("目录为:"+tempDir);
-                            if(!Directory.Exists(tempDir))
-                                Directory.CreateDirectory(tempDir);
+                            string directory=staticObj.Destination.Substring(0,staticObj.Destination.LastIndexOf("/"));
+                            directory=BaseDirectory+directory;
+                            Log.Info("目录为:"+directory);
+                            if(!Directory.Exists(directory))
+                                Directory.CreateDirectory(directory);
                             Log.Info("url地址:"+url);
                             Log.Info("存储地址:"+BaseDirectory+staticObj.Destination);
                             if(HttpUtil.GetHttp(url,BaseDirectory+staticObj.Destination))
