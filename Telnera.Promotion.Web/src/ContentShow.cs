@@ -28,8 +28,7 @@ namespace Telnera.Promotion.Web {
                 if(sum.Length>length)
                 {
                     sum=sum.Substring(0,length-3).Replace("<","&lt;")+"...(<a href=\""+HttpUtility.HtmlAttributeEncode(url)+"\">全文</a>)";
-                    sum=sum.Replace("\r\n","<br>");
-                    return sum;
+                    return sum.Replace("\r\n","<br>");
                 }
                 else
                     return str;
