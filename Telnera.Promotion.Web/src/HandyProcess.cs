@@ -20,10 +20,10 @@ namespace Telnera.Promotion.Web {
                 string temp = Convert.ToString(obj);
                 int pos = temp.IndexOf(".");
                 if (pos > 0) {
-                    int dou = temp.Length - pos;
-                    if (dou > 3)
-                        dou = 3;
-                    return temp.Substring(0, pos) + temp.Substring(pos, dou);
+                    int decimalLength = temp.Length - pos;
+                    if (decimalLength > 3)
+                        decimalLength = 3;
+                    return temp.Substring(0, pos) + temp.Substring(pos, decimalLength);
                 } else
                     return temp;
             }
