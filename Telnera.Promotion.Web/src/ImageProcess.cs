@@ -57,9 +57,7 @@ namespace Telnera.Promotion.Web {
             }
 
 
-            string itemImagePage = logFileName + upPhoto.FileName.Substring(upPhoto.FileName.LastIndexOf("."));
-
-            return itemImagePage;
+            return logFileName + upPhoto.FileName.Substring(upPhoto.FileName.LastIndexOf("."));
         }
         public static string SaveImage(string url, string path) {
             string fileExtension = url.Substring(url.LastIndexOf(".")).ToLower();
@@ -87,23 +85,21 @@ namespace Telnera.Promotion.Web {
             //判断图片是否超过指定大小，如果超过则压缩。
             Image itemImage = Image.FromFile(LocationAllPage.Replace('\\', '/'));
 
-            string logDate = DateTime.Now.Ticks.ToString() + itemRand.ToString() + fileExtension;
+            string fileName = DateTime.Now.Ticks.ToString() + itemRand.ToString() + fileExtension;
 
-            string localtionAll = itemLocationPage + "\\" + logDate;
+            string savePath = itemLocationPage + "\\" + fileName;
 
             try {
                 if (itemImage.Width >= 1024 || itemImage.Height > 768)
-                    CompressImage(LocationAllPage, localtionAll, 1024, 768);
+                    CompressImage(LocationAllPage, savePath, 1024, 768);
                 else
-                    itemImage.Save(localtionAll.Replace('\\', '/'));
+                    itemImage.Save(savePath.Replace('\\', '/'));
             } finally {
                 itemImage.Dispose();
                 File.Delete(LocationAllPage);
             }
 
-            string ImageSaveFullPath = itemPageBasePath + "/" + logDate;
-
-            return ImageSaveFullPath;
+            return itemPageBasePath + "/" + fileName;
         }
         /// <summary>
         /// 压缩图片
@@ -118,10 +114,10 @@ namespace Telnera.Promotion.Web {
                 int dheight = 0;
                 if ((double)img.Width / width > (double)img.Height / height) {
                     dwidth = width;
-                    dheight = Convert.ToInt32(img.Height * width / img.Width);
+                    dheight = img.Height * width / img.Width;
 
                 } else {
-                    dwidth = Convert.ToInt32(height * img.Width / img.Height);
+                    dwidth = height * img.Width / img.Height;
                     dheight = height;
                 }
 

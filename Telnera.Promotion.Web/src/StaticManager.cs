@@ -16,7 +16,7 @@ namespace Telnera.Promotion.Web
 	public class StaticManager
 	{
 		private static Hashtable m_StaticHash = Hashtable.Synchronized(new Hashtable());
-		private static bool bRun2 = false;
+		private static bool bRun = false;
 		private static string BaseDirectory = AppDomain.CurrentDomain.BaseDirectory;
 		public StaticManager()
 		{
@@ -28,22 +28,22 @@ namespace Telnera.Promotion.Web
 			if(!m_StaticHash.ContainsKey(url))
 			{
 				Log.Info("添加了:"+url);
-				StaticObject s = new StaticObject();
-				s.Source = url;
-				s.Destination = destination;
-				s.IsFinished = false;
-				m_StaticHash[url] = s;
+				StaticObject staticObj = new StaticObject();
+				staticObj.Source = url;
+				staticObj.Destination = destination;
+				staticObj.IsFinished = false;
+				m_StaticHash[url] = staticObj;
 				StaticObjectManager.NewStaticObject(url,destination);
-				m_NeedStaticQueue.Enqueue(s);
+				m_NeedStaticQueue.Enqueue(staticObj);
 			}
 			else
 			{
-				StaticObject s = (StaticObject)m_StaticHash[url];
-				if(s.IsFinished)
+				StaticObject staticObj = (StaticObject)m_StaticHash[url];
+				if(staticObj.IsFinished)
 				{
-					s.IsFinished = false;
-					m_StaticHash[url] = s;
-					m_NeedStaticQueue.Enqueue(s);
+					staticObj.IsFinished = false;
+					m_StaticHash[url] = staticObj;
+					m_NeedStaticQueue.Enqueue(staticObj);
 				}
 			}
 			
@@ -55,13 +55,13 @@ namespace Telnera.Promotion.Web
 			if(!m_StaticHash.ContainsKey(url))
 			{
 				Log.Info("添加了:"+url);
-				StaticObject s = new StaticObject();
-				s.Source = url;
-				s.Destination = destination;
-				s.IsFinished = false;
-				m_StaticHash[url] = s;
+				StaticObject staticObj = new StaticObject();
+				staticObj.Source = url;
+				staticObj.Destination = destination;
+				staticObj.IsFinished = false;
+				m_StaticHash[url] = staticObj;
 				StaticObjectManager.NewStaticObject(url,destination);
-				m_NeedStaticQueue.Enqueue(s);
+				m_NeedStaticQueue.Enqueue(staticObj);
 			}
 		}
 
@@ -72,14 +72,14 @@ namespace Telnera.Promotion.Web
 			if(!m_StaticHash.ContainsKey(url))
 			{
 				Log.Info("添加了:"+url);
-				StaticObject s = new StaticObject();
-				s.Source = url;
-				s.Destination = destination;
-				s.IsFinished = false;
-				s.StaticCount = staticCount;
-				m_StaticHash[url] = s;
+				StaticObject staticObj = new StaticObject();
+				staticObj.Source = url;
+				staticObj.Destination = destination;
+				staticObj.IsFinished = false;
+				staticObj.StaticCount = staticCount;
+				m_StaticHash[url] = staticObj;
 				StaticObjectManager.NewStaticObject(url,destination);
-				m_NeedStaticQueue.Enqueue(s);
+				m_NeedStaticQueue.Enqueue(staticObj);
 			}
 		}
 
@@ -88,9 +88,9 @@ namespace Telnera.Promotion.Web
 		{
 			if(m_StaticHash.ContainsKey(url))
 			{
-				StaticObject s = (StaticObject)m_StaticHash[url];
-				if(s.IsFinished)
-					return s.Destination;
+				StaticObject staticObj = (StaticObject)m_StaticHash[url];
+				if(staticObj.IsFinished)
+					return staticObj.Destination;
 				else
 					return url;
 			}
@@ -109,28 +109,28 @@ namespace Telnera.Promotion.Web
 		{
 			Telnera.Com.Log.Log.Info("开始了staticManager线程");
 			Read();
-			m_StaticThread2 = new Thread(new ThreadStart(Run2));
-			bRun2 = true;
-			m_StaticThread2.Start();
+			m_StaticThread = new Thread(new ThreadStart(Run));
+			bRun = true;
+			m_StaticThread.Start();
      
 		}
-		private static Thread m_StaticThread2;
+		private static Thread m_StaticThread;
 		private static Queue m_NeedStaticQueue = Queue.Synchronized(new Queue()); 
 		/// <summary>
 		/// 用作二次静态
 		/// </summary>
 		private static Queue m_NeedStaticQueue2 = Queue.Synchronized(new Queue()); 
-		private static void Run2()
+		private static void Run()
 		{
-			while(bRun2)
+			while(bRun)
 			{
 				
-				StaticObject s;
+				StaticObject staticObj;
 				
 				if(m_NeedStaticQueue.Count > 0)
-					s = (StaticObject)m_NeedStaticQueue.Dequeue();
+					staticObj = (StaticObject)m_NeedStaticQueue.Dequeue();
 				else if(m_NeedStaticQueue2.Count > 0)
-					s = (StaticObject)m_NeedStaticQueue2.Dequeue();
+					staticObj = (StaticObject)m_NeedStaticQueue2.Dequeue();
 				else
 				{
 					System.Threading.Thread.Sleep(2000);
@@ -138,36 +138,36 @@ namespace Telnera.Promotion.Web
 				}
 				try
 				{
-					string url = System.Configuration.ConfigurationSettings.AppSettings["Domain"]+s.Source;
-					string directory = s.Destination.Substring(0,s.Destination.LastIndexOf("/"));
+					string url = System.Configuration.ConfigurationSettings.AppSettings["Domain"]+staticObj.Source;
+					string directory = staticObj.Destination.Substring(0,staticObj.Destination.LastIndexOf("/"));
 					directory = BaseDirectory+directory;
 					if(!System.IO.Directory.Exists(directory))
 						System.IO.Directory.CreateDirectory(directory);
 					Log.Info("2url地址:"+url);
-					Log.Info("2存储地址:"+BaseDirectory+s.Destination);
-					s.IsFinished = false;
-					m_StaticHash[s.Source] = s;
-					string destination = BaseDirectory+s.Destination;
+					Log.Info("2存储地址:"+BaseDirectory+staticObj.Destination);
+					staticObj.IsFinished = false;
+					m_StaticHash[staticObj.Source] = staticObj;
+					string destination = BaseDirectory+staticObj.Destination;
 					string result = HttpUtil.GetHttp(url);
 					if(result.Length < 200)
-						m_NeedStaticQueue.Enqueue(s);
+						m_NeedStaticQueue.Enqueue(staticObj);
 					else
 					{
 						using(StreamWriter sw = new StreamWriter(destination,false, System.Text.Encoding.Default))
 							sw.Write(result);
-						s.IsFinished = true;
-						if(s.StaticCount==2)
+						staticObj.IsFinished = true;
+						if(staticObj.StaticCount==2)
 						{
-							s.StaticCount--;
-							m_NeedStaticQueue2.Enqueue(s);
+							staticObj.StaticCount--;
+							m_NeedStaticQueue2.Enqueue(staticObj);
 						}
-						m_StaticHash[s.Source] = s;
+						m_StaticHash[staticObj.Source] = staticObj;
 					}
 				}
 				catch(Exception ex)
 				{
-					Log.Info("StaticManager:"+s.Source+" "+ex.ToString());
-					m_NeedStaticQueue.Enqueue(s);
+					Log.Info("StaticManager:"+staticObj.Source+" "+ex.ToString());
+					m_NeedStaticQueue.Enqueue(staticObj);
 				}
 				System.Threading.Thread.Sleep(2000);
 			}
@@ -176,24 +176,24 @@ namespace Telnera.Promotion.Web
 		private static void Read()
 		{
 			string directory = BaseDirectory + "/topicStatic";
-			string psath = directory +"/staticlist.txt";
-			if(File.Exists(psath))
+			string path = directory +"/staticlist.txt";
+			if(File.Exists(path))
 			{
-				StreamReader sr = new StreamReader(psath, System.Text.Encoding.Default);
+				StreamReader sr = new StreamReader(path, System.Text.Encoding.Default);
 				sr.BaseStream.Seek(0, SeekOrigin.Begin);
     
 				while(sr.Peek() > -1)
 				{
-					string str = sr.ReadLine();
-					string[] strs = str.Split(('\t'));
-					if(strs.Length==2 && strs[0].Trim()!="" && strs[1].Trim()!="")
+					string line = sr.ReadLine();
+					string[] fields = line.Split('\t');
+					if(fields.Length==2 && fields[0].Trim()!="" && fields[1].Trim()!="")
 					{
-						StaticObject s = new StaticObject();
-						s.Source = strs[0];
-						s.Destination = strs[1];
-						s.IsFinished = true;
-						s.StaticCount = 1;
-						m_StaticHash[s.Source] = s;
+						StaticObject staticObj = new StaticObject();
+						staticObj.Source = fields[0];
+						staticObj.Destination = fields[1];
+						staticObj.IsFinished = true;
+						staticObj.StaticCount = 1;
+						m_StaticHash[staticObj.Source] = staticObj;
 						
 					}
 				}
@@ -211,20 +211,20 @@ namespace Telnera.Promotion.Web
 			string path = directory +"/staticlist.txt";
 			StreamWriter sw = new StreamWriter(path,false, System.Text.Encoding.Default);
       
-			foreach(StaticObject s in m_StaticHash.Values)
+			foreach(StaticObject staticObj in m_StaticHash.Values)
 			{         
-				if(s.IsFinished && s.StaticCount==1)
-					sw.WriteLine(s.Source+"\t"+s.Destination);
+				if(staticObj.IsFinished && staticObj.StaticCount==1)
+					sw.WriteLine(staticObj.Source+"\t"+staticObj.Destination);
 			}
 			sw.Close();
 		}
 
 		public static void Stop()
 		{
-			bRun2 = false;
+			bRun = false;
 			Telnera.Com.Log.Log.Info("停止了staticManager线程");
 			System.Threading.Thread.Sleep(500);
-			m_StaticThread2.Abort();
+			m_StaticThread.Abort();
 			Save();
 			TopicListStatic.Stop();
 		}
