@@ -27,10 +27,10 @@ namespace Telnera.Promotion.DataManager
 			//缓
 			if(m_GetTopTopicTagMDRC==null ||System.DateTime.Now.Subtract(m_GetTopTopicTagMDRC.UpdateTime) >m_GetTopTopicTagTS)
 			{
-				MemoryDataRowCollection MDRC_temp=new MemoryDataRowCollection();
-				MDRC_temp.DRC=GetTopTopicTag2();
-				MDRC_temp.UpdateTime=System.DateTime.Now;
-				m_GetTopTopicTagMDRC=MDRC_temp;
+				MemoryDataRowCollection newMemoryDRC=new MemoryDataRowCollection();
+				newMemoryDRC.DRC=GetTopTopicTag2();
+				newMemoryDRC.UpdateTime=System.DateTime.Now;
+				m_GetTopTopicTagMDRC=newMemoryDRC;
 			}
 			return m_GetTopTopicTagMDRC.DRC;
 		}
@@ -152,20 +152,20 @@ namespace Telnera.Promotion.DataManager
 				MemoryDataRowCollection MDRC=(MemoryDataRowCollection) m_GetTopicTagByClassIDHash[key];
 				if(System.DateTime.Now.Subtract(MDRC.UpdateTime) >m_GetTopicTagByClassIDTS)
 				{
-					MemoryDataRowCollection MDRC_temp=new MemoryDataRowCollection();
-					MDRC_temp.DRC=GetTopicTagByClassID2(classID,count);
-					MDRC_temp.UpdateTime=System.DateTime.Now;
-					lock(m_GetTopicTagByClassIDHash.SyncRoot) m_GetTopicTagByClassIDHash[key]=MDRC_temp;
+					MemoryDataRowCollection newMemoryDRC=new MemoryDataRowCollection();
+					newMemoryDRC.DRC=GetTopicTagByClassID2(classID,count);
+					newMemoryDRC.UpdateTime=System.DateTime.Now;
+					lock(m_GetTopicTagByClassIDHash.SyncRoot) m_GetTopicTagByClassIDHash[key]=newMemoryDRC;
 				}
 				return ((MemoryDataRowCollection)m_GetTopicTagByClassIDHash[key]).DRC;
 			}
 			else
 			{
-				MemoryDataRowCollection MDRC_temp=new MemoryDataRowCollection();
-				MDRC_temp.DRC=GetTopicTagByClassID2(classID,count);
-				MDRC_temp.UpdateTime=System.DateTime.Now;
-				lock(m_GetTopicTagByClassIDHash.SyncRoot) m_GetTopicTagByClassIDHash[key]=MDRC_temp;
-				return MDRC_temp.DRC;
+				MemoryDataRowCollection newMemoryDRC=new MemoryDataRowCollection();
+				newMemoryDRC.DRC=GetTopicTagByClassID2(classID,count);
+				newMemoryDRC.UpdateTime=System.DateTime.Now;
+				lock(m_GetTopicTagByClassIDHash.SyncRoot) m_GetTopicTagByClassIDHash[key]=newMemoryDRC;
+				return newMemoryDRC.DRC;
 			}
 		}
 
