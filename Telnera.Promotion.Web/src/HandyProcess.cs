@@ -61,17 +61,17 @@ namespace Telnera.Promotion.Web {
                 return "/images/img/" + Convert.ToString(obj) + ".gif";
         }
         public static string GeneratePassword() {
-            string[] nums = { "a", "b", "c", "d", "1", "2", "23", "bc", "dd", "9", "8", "7", "r", "df", "y", "u", "c", "m", "n", "v" };
+            string[] pieces = { "a", "b", "c", "d", "1", "2", "23", "bc", "dd", "9", "8", "7", "r", "df", "y", "u", "c", "m", "n", "v" };
             string pass = "";
             using (RNGCryptoServiceProvider ran = new RNGCryptoServiceProvider()) {
                 byte[] buffer = new byte[4];
                 for (int i = 0; i < 8; i++) {
                     ran.GetBytes(buffer);
-                    int ranInt = (int)(BitConverter.ToUInt32(buffer, 0) % (uint)nums.Length);
+                    int ranInt = (int)(BitConverter.ToUInt32(buffer, 0) % (uint)pieces.Length);
                     if (pass == "")
-                        pass = nums[ranInt];
+                        pass = pieces[ranInt];
                     else
-                        pass += nums[ranInt];
+                        pass += pieces[ranInt];
                 }
             }
             return pass;
